@@ -8,6 +8,16 @@ using Ultimate_SEO_Checker.Helpers;
 namespace Ultimate_SEO_Checker.Views
 {
     /// <summary>
+    /// What the user picked in the rating dialog shown on exit.
+    /// </summary>
+    public enum RatingChoice
+    {
+        RateNow,
+        Later,
+        CancelExit
+    }
+
+    /// <summary>
     /// Rating dialog asking users to rate the application.
     /// Lets users rate, choose "Later", or cancel exit.
     /// </summary>
