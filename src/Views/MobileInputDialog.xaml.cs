@@ -322,6 +322,20 @@ namespace Ultimate_SEO_Checker.Views
             }
         }
 
+        /// <summary>
+        /// Walks up the visual tree from the given element to the first T, the element itself
+        /// included; null when there is none.
+        /// </summary>
+        private static T? FindVisualParent<T>(DependencyObject child) where T : DependencyObject
+        {
+            DependencyObject? current = child;
+            while (current != null && current is not T)
+            {
+                current = VisualTreeHelper.GetParent(current);
+            }
+            return current as T;
+        }
+
         private void CountryListBox_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Enter || e.Key == Key.Space)
