@@ -9,6 +9,8 @@ namespace SeoChecker.Tests
     /// <summary>
     /// The engine's script (AppAssets/bridge_runner.js) run through SeoJsBridgeService, as an audit runs it.
     /// </summary>
+    // Every bridge run purges the temp files of any other, so bridge runs share one collection.
+    [Collection("Bridge")]
     public class BridgeScriptTests
     {
         private static async Task<SeoReport> AuditAsync(string html, string url)

@@ -18,6 +18,7 @@ namespace SeoChecker.Tests
     /// <summary>
     /// SeoEngineService audits a site served on 127.0.0.1 by the test, and fails readably.
     /// </summary>
+    [Collection("Bridge")]
     public class SeoEngineServiceTests
     {
         private sealed class StepLog : IProgress<(int percentage, string step)>
