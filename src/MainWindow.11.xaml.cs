@@ -12,7 +12,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using HtmlAgilityPack;
 using Microsoft.Win32;
-using Ultimate_SEO_Checker.AuthServices;
 
 namespace Ultimate_SEO_Checker
 {

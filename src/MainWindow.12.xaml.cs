@@ -55,7 +55,7 @@ namespace Ultimate_SEO_Checker
         /// Creates a pass/fail indicator — a check mark for passed items,
         /// an X for failed items.
         /// </summary>
-        internal static System.Windows.Controls.TextBlock gr(bool ok)
+        internal static System.Windows.Controls.TextBlock CreateCrumb(bool ok)
         {
             // Returns a new TextBlock on every call, so one indicator is never shared between two
             // parents.

@@ -86,48 +86,35 @@ namespace Ultimate_SEO_Checker
             string accentWarning = isDark ? "#f59e0b" : "#d97706";
 
             string goodBorder = isDark ? "#10b981" : "#16a34a";
-            string goodHex = "#10b981";
 
             // Performance Lighthouse Cards
             if (PerfLcpCard != null)
                 Services.AnimationHelper.AttachCardHover(PerfLcpCard, 
-                    hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentGreen, restingBorderBrush: goodBorder,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: goodHex, restingValueHex: "#16a34a");
+                    liftY: -3,
+                    hoverBorderHex: accentGreen, normalBorderHex: goodBorder);
             
             if (PerfInpCard != null)
                 Services.AnimationHelper.AttachCardHover(PerfInpCard, 
-                    hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentGreen, restingBorderBrush: goodBorder,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: goodHex, restingValueHex: "#16a34a");
+                    liftY: -3,
+                    hoverBorderHex: accentGreen, normalBorderHex: goodBorder);
 
             if (PerfClsCard != null)
                 Services.AnimationHelper.AttachCardHover(PerfClsCard, 
-                    hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentGreen, restingBorderBrush: goodBorder,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: goodHex, restingValueHex: "#16a34a");
+                    liftY: -3,
+                    hoverBorderHex: accentGreen, normalBorderHex: goodBorder);
 
             // Overview Core Web Vitals Cards
             if (OverviewLcpCard != null)
-                Services.AnimationHelper.AttachCardHover(OverviewLcpCard, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentWarning, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(OverviewLcpCard, liftY: -2,
+                    hoverBorderHex: accentWarning, normalBorderHex: null);
 
             if (OverviewClsCard != null)
-                Services.AnimationHelper.AttachCardHover(OverviewClsCard, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: "#ef4444", restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(OverviewClsCard, liftY: -2,
+                    hoverBorderHex: "#ef4444", normalBorderHex: null);
 
             if (OverviewInpCard != null)
-                Services.AnimationHelper.AttachCardHover(OverviewInpCard, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentGreen, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(OverviewInpCard, liftY: -2,
+                    hoverBorderHex: accentGreen, normalBorderHex: null);
 
             // Each EEAT hover colour is resolved once. With a loaded report it comes from the
             // score. Without one it reads the card's current solid border colour. If there is no
@@ -140,67 +127,47 @@ namespace Ultimate_SEO_Checker
 
             // Overview EEAT Cards
             if (OverviewEeatDialCard != null)
-                Services.AnimationHelper.AttachCardHover(OverviewEeatDialCard, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(OverviewEeatDialCard, liftY: -3,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             // Hover and resting border use the same score colour, so the card keeps that colour at
             // rest instead of reverting to a neutral border.
             if (OverviewEeatExpCard != null)
-                Services.AnimationHelper.AttachCardHover(OverviewEeatExpCard, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: hoverExpHex, restingBorderBrush: hoverExpHex,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(OverviewEeatExpCard, liftY: -3,
+                    hoverBorderHex: hoverExpHex, normalBorderHex: hoverExpHex);
 
             if (OverviewEeatExtCard != null)
-                Services.AnimationHelper.AttachCardHover(OverviewEeatExtCard, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: hoverExtHex, restingBorderBrush: hoverExtHex,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(OverviewEeatExtCard, liftY: -3,
+                    hoverBorderHex: hoverExtHex, normalBorderHex: hoverExtHex);
 
             if (OverviewEeatTrustCard != null)
-                Services.AnimationHelper.AttachCardHover(OverviewEeatTrustCard, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: hoverTrustHex, restingBorderBrush: hoverTrustHex,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(OverviewEeatTrustCard, liftY: -3,
+                    hoverBorderHex: hoverTrustHex, normalBorderHex: hoverTrustHex);
 
             if (OverviewEeatAuthCard != null)
-                Services.AnimationHelper.AttachCardHover(OverviewEeatAuthCard, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: hoverAuthHex, restingBorderBrush: hoverAuthHex,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(OverviewEeatAuthCard, liftY: -3,
+                    hoverBorderHex: hoverAuthHex, normalBorderHex: hoverAuthHex);
 
             // Sidebar EEAT Cards
             if (SectionEeatDialCard != null)
-                Services.AnimationHelper.AttachCardHover(SectionEeatDialCard, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(SectionEeatDialCard, liftY: -3,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (SectionEeatExpCard != null)
-                Services.AnimationHelper.AttachCardHover(SectionEeatExpCard, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: hoverExpHex, restingBorderBrush: hoverExpHex,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(SectionEeatExpCard, liftY: -3,
+                    hoverBorderHex: hoverExpHex, normalBorderHex: hoverExpHex);
 
             if (SectionEeatExtCard != null)
-                Services.AnimationHelper.AttachCardHover(SectionEeatExtCard, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: hoverExtHex, restingBorderBrush: hoverExtHex,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(SectionEeatExtCard, liftY: -3,
+                    hoverBorderHex: hoverExtHex, normalBorderHex: hoverExtHex);
 
             if (SectionEeatTrustCard != null)
-                Services.AnimationHelper.AttachCardHover(SectionEeatTrustCard, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: hoverTrustHex, restingBorderBrush: hoverTrustHex,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(SectionEeatTrustCard, liftY: -3,
+                    hoverBorderHex: hoverTrustHex, normalBorderHex: hoverTrustHex);
 
             if (SectionEeatAuthCard != null)
-                Services.AnimationHelper.AttachCardHover(SectionEeatAuthCard, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: hoverAuthHex, restingBorderBrush: hoverAuthHex,
-                    hoverMarkerBrush: null, restingMarkerBrush: null,
-                    hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(SectionEeatAuthCard, liftY: -3,
+                    hoverBorderHex: hoverAuthHex, normalBorderHex: hoverAuthHex);
 
             // Sub-Tab EEAT Pills
             if (EeatPill1 != null)
@@ -231,186 +198,151 @@ namespace Ultimate_SEO_Checker
 
             // Chart Cards
             if (overCircleChart != null)
-                Services.AnimationHelper.AttachCardHover(overCircleChart, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentTeal, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(overCircleChart, liftY: -3,
+                    hoverBorderHex: accentTeal, normalBorderHex: null);
 
             if (overSevenPillChart != null)
-                Services.AnimationHelper.AttachCardHover(overSevenPillChart, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(overSevenPillChart, liftY: -3,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (overRadarChart != null)
-                Services.AnimationHelper.AttachCardHover(overRadarChart, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(overRadarChart, liftY: -3,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             // Score Cards
             if (oveSeoSco != null)
-                Services.AnimationHelper.AttachCardHover(oveSeoSco, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentGreen, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(oveSeoSco, liftY: -2,
+                    hoverBorderHex: accentGreen, normalBorderHex: null);
 
             if (oveEeatSco != null)
-                Services.AnimationHelper.AttachCardHover(oveEeatSco, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(oveEeatSco, liftY: -2,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (ovePassSco != null)
-                Services.AnimationHelper.AttachCardHover(ovePassSco, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentGreen, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(ovePassSco, liftY: -2,
+                    hoverBorderHex: accentGreen, normalBorderHex: null);
 
             if (oveWarSco != null)
-                Services.AnimationHelper.AttachCardHover(oveWarSco, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentWarning, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(oveWarSco, liftY: -2,
+                    hoverBorderHex: accentWarning, normalBorderHex: null);
 
             if (oveFailSco != null)
-                Services.AnimationHelper.AttachCardHover(oveFailSco, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: "#ef4444", restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(oveFailSco, liftY: -2,
+                    hoverBorderHex: "#ef4444", normalBorderHex: null);
 
             if (oveTestSco != null)
-                Services.AnimationHelper.AttachCardHover(oveTestSco, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(oveTestSco, liftY: -2,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (oveSizeSco != null)
-                Services.AnimationHelper.AttachCardHover(oveSizeSco, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(oveSizeSco, liftY: -2,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             // Unified Roadmap & Corrections Cards
             if (ovePrioFix != null)
-                Services.AnimationHelper.AttachCardHover(ovePrioFix, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentWarning, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(ovePrioFix, liftY: -3,
+                    hoverBorderHex: accentWarning, normalBorderHex: null);
 
             if (oveVitaFix != null)
-                Services.AnimationHelper.AttachCardHover(oveVitaFix, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(oveVitaFix, liftY: -3,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (oveSrcSc != null)
-                Services.AnimationHelper.AttachCardHover(oveSrcSc, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentGreen, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(oveSrcSc, liftY: -3,
+                    hoverBorderHex: accentGreen, normalBorderHex: null);
 
             // Methodology Card
             if (ScoringMethodologyCard != null)
-                Services.AnimationHelper.AttachCardHover(ScoringMethodologyCard, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(ScoringMethodologyCard, liftY: -3,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             // Sidebar Category Section Cards
             if (sectionOnPageHeader != null)
-                Services.AnimationHelper.AttachCardHover(sectionOnPageHeader, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(sectionOnPageHeader, liftY: -3,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (sectionTechHeader != null)
-                Services.AnimationHelper.AttachCardHover(sectionTechHeader, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(sectionTechHeader, liftY: -3,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (sectionPerformanceHeader != null)
-                Services.AnimationHelper.AttachCardHover(sectionPerformanceHeader, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentGreen, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(sectionPerformanceHeader, liftY: -3,
+                    hoverBorderHex: accentGreen, normalBorderHex: null);
 
             if (performanceChartContainer != null)
-                Services.AnimationHelper.AttachCardHover(performanceChartContainer, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentAmber, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(performanceChartContainer, liftY: -3,
+                    hoverBorderHex: accentAmber, normalBorderHex: null);
 
             // General Expanders
             if (SecurityTestsPanelHeader != null)
-                Services.AnimationHelper.AttachCardHover(SecurityTestsPanelHeader, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: isDark ? "#0284c7" : "#0369a1", restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(SecurityTestsPanelHeader, liftY: -3,
+                    hoverBorderHex: isDark ? "#0284c7" : "#0369a1", normalBorderHex: null);
 
             if (MobileTestsPanelHeader != null)
-                Services.AnimationHelper.AttachCardHover(MobileTestsPanelHeader, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentWarning, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(MobileTestsPanelHeader, liftY: -3,
+                    hoverBorderHex: accentWarning, normalBorderHex: null);
 
             if (AdvancedTestsPanelHeader != null)
-                Services.AnimationHelper.AttachCardHover(AdvancedTestsPanelHeader, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: "#7c3aed", restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(AdvancedTestsPanelHeader, liftY: -3,
+                    hoverBorderHex: "#7c3aed", normalBorderHex: null);
 
             if (onPageGglSrcSeo != null)
-                Services.AnimationHelper.AttachCardHover(onPageGglSrcSeo, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(onPageGglSrcSeo, liftY: -3,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (onPageOpnGrph != null)
-                Services.AnimationHelper.AttachCardHover(onPageOpnGrph, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(onPageOpnGrph, liftY: -3,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (onPageTwitterSeo != null)
-                Services.AnimationHelper.AttachCardHover(onPageTwitterSeo, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(onPageTwitterSeo, liftY: -3,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (onPageTagHierarchy != null)
-                Services.AnimationHelper.AttachCardHover(onPageTagHierarchy, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(onPageTagHierarchy, liftY: -3,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             // On-Page Header Tiles
             if (onPgeH1 != null)
-                Services.AnimationHelper.AttachCardHover(onPgeH1, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(onPgeH1, liftY: -2,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (onPgeH2 != null)
-                Services.AnimationHelper.AttachCardHover(onPgeH2, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(onPgeH2, liftY: -2,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (onPgeH3 != null)
-                Services.AnimationHelper.AttachCardHover(onPgeH3, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(onPgeH3, liftY: -2,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (onPgeH4 != null)
-                Services.AnimationHelper.AttachCardHover(onPgeH4, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(onPgeH4, liftY: -2,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (onPgeH5 != null)
-                Services.AnimationHelper.AttachCardHover(onPgeH5, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(onPgeH5, liftY: -2,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (onPgeH6 != null)
-                Services.AnimationHelper.AttachCardHover(onPgeH6, hoverLift: -2, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(onPgeH6, liftY: -2,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             // Unauthenticated Landing Page Feature Highlight Cards
             if (LandingHighlightCard1 != null)
-                Services.AnimationHelper.AttachCardHover(LandingHighlightCard1, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentBlue, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(LandingHighlightCard1, liftY: -3,
+                    hoverBorderHex: accentBlue, normalBorderHex: null);
 
             if (LandingHighlightCard2 != null)
-                Services.AnimationHelper.AttachCardHover(LandingHighlightCard2, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentGreen, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(LandingHighlightCard2, liftY: -3,
+                    hoverBorderHex: accentGreen, normalBorderHex: null);
 
             if (LandingHighlightCard3 != null)
-                Services.AnimationHelper.AttachCardHover(LandingHighlightCard3, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: accentWarning, restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(LandingHighlightCard3, liftY: -3,
+                    hoverBorderHex: accentWarning, normalBorderHex: null);
 
             if (LandingHighlightCard4 != null)
-                Services.AnimationHelper.AttachCardHover(LandingHighlightCard4, hoverLift: -3, hoverGlow: 1.0,
-                    hoverBorderBrush: "#8b5cf6", restingBorderBrush: null,
-                    hoverMarkerBrush: null, restingMarkerBrush: null, hoverValueHex: null, restingValueHex: null);
+                Services.AnimationHelper.AttachCardHover(LandingHighlightCard4, liftY: -3,
+                    hoverBorderHex: "#8b5cf6", normalBorderHex: null);
         }
 
         /// <summary>

@@ -271,9 +271,9 @@ namespace Ultimate_SEO_Checker
             // INP
             MobileEstimatedText.Text = !string.IsNullOrWhiteSpace(report.InpValue) ? report.InpValue : "180ms";
             // INP has three tiers, where the other metrics have two: 90 for GOOD, 65 for
-            // NEEDS_IMPROVEMENT, 40 for anything else. ClsStatus and InpStatus must be non-null
+            // Needs Work, 40 for anything else. ClsStatus and InpStatus must be non-null
             // for the same reason as LcpStatus.
-            double inpScore = report.InpStatus.Equals("GOOD", StringComparison.OrdinalIgnoreCase) ? 90 : (report.InpStatus.Equals("NEEDS_IMPROVEMENT", StringComparison.OrdinalIgnoreCase) ? 65 : 40);
+            double inpScore = report.InpStatus.Equals("GOOD", StringComparison.OrdinalIgnoreCase) ? 90 : (report.InpStatus.Equals("Needs Work", StringComparison.OrdinalIgnoreCase) ? 65 : 40);
             MobileProgressBar.Foreground = GetScoreColorBrush(inpScore);
             AnimationHelper.AnimateProgressBar(MobileProgressBar, inpScore, 0.85, 0.2);
 

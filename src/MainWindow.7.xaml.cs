@@ -41,11 +41,10 @@ public partial class MainWindow : Window
             // stands out against a dark background. The theme is read once here, so switching
             // theme later does not recolour the card until this method runs again.
             Services.AnimationHelper.AttachCardHover(PerfLcpCard,
-                hoverLiftY: -3.0, pressScale: 1.0,
-                baseBg: Services.ThemeManager.Instance.IsDarkTheme ? lcpHoverColor : lcpColor,
-                hoverBg: Services.ThemeManager.Instance.IsDarkTheme ? lcpHoverColor : lcpColor,
-                baseBorder: null, hoverBorder: null,
-                glowColor: lcpHoverColor, borderBrushColor: lcpColor);
+                liftY: -3.0, hoverScale: 1.0,
+                normalBgDarkHex: Services.ThemeManager.Instance.IsDarkTheme ? lcpHoverColor : lcpColor,
+                hoverBorderHex: null,
+                normalBorderHex: lcpColor);
         }
 
         // Rated with the same rules and colours as LCP above.
@@ -64,11 +63,10 @@ public partial class MainWindow : Window
         if (PerfInpCard is not null)
         {
             Services.AnimationHelper.AttachCardHover(PerfInpCard,
-                hoverLiftY: -3.0, pressScale: 1.0,
-                baseBg: Services.ThemeManager.Instance.IsDarkTheme ? inpHoverColor : inpColor,
-                hoverBg: Services.ThemeManager.Instance.IsDarkTheme ? inpHoverColor : inpColor,
-                baseBorder: null, hoverBorder: null,
-                glowColor: inpHoverColor, borderBrushColor: inpColor);
+                liftY: -3.0, hoverScale: 1.0,
+                normalBgDarkHex: Services.ThemeManager.Instance.IsDarkTheme ? inpHoverColor : inpColor,
+                hoverBorderHex: null,
+                normalBorderHex: inpColor);
         }
 
         // Rated with the same rules and colours as LCP above.
@@ -87,11 +85,10 @@ public partial class MainWindow : Window
         if (PerfClsCard is not null)
         {
             Services.AnimationHelper.AttachCardHover(PerfClsCard,
-                hoverLiftY: -3.0, pressScale: 1.0,
-                baseBg: Services.ThemeManager.Instance.IsDarkTheme ? clsHoverColor : clsColor,
-                hoverBg: Services.ThemeManager.Instance.IsDarkTheme ? clsHoverColor : clsColor,
-                baseBorder: null, hoverBorder: null,
-                glowColor: clsHoverColor, borderBrushColor: clsColor);
+                liftY: -3.0, hoverScale: 1.0,
+                normalBgDarkHex: Services.ThemeManager.Instance.IsDarkTheme ? clsHoverColor : clsColor,
+                hoverBorderHex: null,
+                normalBorderHex: clsColor);
         }
 
         var reqItems = new[]

@@ -9,9 +9,6 @@ using System.Windows.Interop;
 using Ultimate_SEO_Checker.Models;
 using Ultimate_SEO_Checker.Services;
 using Microsoft.Win32;
-using EeatPillarBreakdown = Ultimate_SEO_Checker.Models.EeatPillarBreakdown;
-using EeatSummary = Ultimate_SEO_Checker.Models.EeatSummary;
-using TestResult = Ultimate_SEO_Checker.Models.TestResult;
 
 namespace Ultimate_SEO_Checker
 {
