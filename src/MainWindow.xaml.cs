@@ -47,6 +47,7 @@ namespace Ultimate_SEO_Checker
         public MainWindow()
         {
             InitializeComponent();
+            BuildLayout();
 
             // Sizing failures are swallowed so the window still opens at its designed size.
             try
