@@ -9,9 +9,6 @@ using System.Windows.Interop;
 using Ultimate_SEO_Checker.Models;
 using Ultimate_SEO_Checker.Services;
 using Microsoft.Win32;
-using EeatPillarBreakdown = Ultimate_SEO_Checker.Models.EeatPillarBreakdown;
-using EeatSummary = Ultimate_SEO_Checker.Models.EeatSummary;
-using TestResult = Ultimate_SEO_Checker.Models.TestResult;
 
 namespace Ultimate_SEO_Checker
 {
@@ -50,6 +47,7 @@ namespace Ultimate_SEO_Checker
         public MainWindow()
         {
             InitializeComponent();
+            BuildLayout();
 
             // Sizing failures are swallowed so the window still opens at its designed size.
             try
