@@ -30,26 +30,7 @@ namespace Ultimate_SEO_Checker
         /// Steps are shown in this order during an audit; the list ends with the completion
         /// message.
         /// </summary>
-        private static readonly string[] AuditStepsList = {
-            "Waiting 300ms for site to load all content...",
-            "Resolving target host & establishing secure TCP handshake",
-            "Validating TLS/SSL security certificate & protocol negotiation",
-            "Measuring Server Latency (TTFB) & fetching live HTML payload",
-            "Waiting 300ms for complete DOM content to settle...",
-            "Executing authentic JavaScript SEO engine bridge...",
-            "Inspecting HTTP response headers, compression & caching directives",
-            "Live testing robots.txt crawlability & crawler user-agent rules",
-            "Probing XML Sitemap existence, accessibility & URL index catalog",
-            "Auditing server 404 response codes & error handling behavior",
-            "Deep scanning On-Page Meta, Headings hierarchy & Media assets",
-            "Calculating Keyword Frequency, Density & Placement Matrix",
-            "Evaluating Technical Crawlability, Canonical & Robots Directives",
-            "Simulating Core Web Vitals Lab metrics & SSL encryption",
-            "Testing Viewport responsiveness, DNS SPF & Analytics",
-            "Evaluating Google E-E-A-T Quality Dimensions across all 18 signals",
-            "Synthesizing authentic extension audit metrics and scores...",
-            "Audit complete! Rendering dashboard..."
-        };
+        private static readonly string[] AuditStepsList = SeoEngineService.AuditSteps;
 
         /// <summary>
         /// Creates a pass/fail indicator — a check mark for passed items,

@@ -5,9 +5,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Text;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Ultimate_SEO_Checker.Models;
 using Ultimate_SEO_Checker.Services;
@@ -74,8 +72,7 @@ namespace SeoChecker.Tests
             Assert.Equal((true, root + "/maps/pages.xml", 3), (report.HasSitemap, report.SitemapUrl, report.SitemapUrlCount));
             Assert.Equal(404, report.NotFoundStatusCode);
 
-            // The steps must be the scanning view's own list, read from the window's source.
-            string[] steps = WindowAuditSteps();
+            string[] steps = SeoEngineService.AuditSteps;
             Assert.Equal(18, steps.Length);
             Assert.Equal(steps.Length, log.Seen.Count);
             Assert.All(steps.Zip(log.Seen), s => Assert.StartsWith(s.First, s.Second.step));
@@ -94,13 +91,6 @@ namespace SeoChecker.Tests
 
             var unreachable = await Assert.ThrowsAnyAsync<Exception>(() => SeoEngineService.Instance.AnalyzeWebsiteAsync($"http://127.0.0.1:{FreePort()}/", new StepLog()));
             Assert.StartsWith("Could not reach 127.0.0.1: ", unreachable.Message);
-        }
-
-        private static string[] WindowAuditSteps([CallerFilePath] string testFile = "")
-        {
-            string source = File.ReadAllText(Path.Combine(Path.GetDirectoryName(testFile)!, "..", "src", "MainWindow.12.xaml.cs"));
-            string list = Regex.Match(source, @"AuditStepsList = \{(.*?)\};", RegexOptions.Singleline).Groups[1].Value;
-            return Regex.Matches(list, "\"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
         }
 
         private static int FreePort()
