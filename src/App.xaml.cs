@@ -11,7 +11,9 @@ namespace Ultimate_SEO_Checker
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
-            new MainWindow().Show();
+            var window = new MainWindow();
+            window.CenterWindowOnCurrentScreen();
+            window.Show();
         }
     }
 }

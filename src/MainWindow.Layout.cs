@@ -281,8 +281,12 @@ namespace Ultimate_SEO_Checker
             ScoreGradeBadge.Margin = new Thickness(0, 8, 0, 8);
             OverallScoreDialArc.Effect = new System.Windows.Media.Effects.DropShadowEffect { BlurRadius = 12, ShadowDepth = 0, Opacity = 0.5 };
             RadarCanvas.Width = RadarCanvas.Height = 220;
+            // The link brings the methodology card below into view.
+            var howScoreLink = Link(new TextBlock(), "How is this score calculated?");
+            howScoreLink.HorizontalAlignment = HorizontalAlignment.Center;
+            howScoreLink.MouseDown += HowScoreCalculated_MouseDown;
             var chartsRow = Cols("Auto,*,Auto",
-                Card(overCircleChart, T(seoHealthScoreTitle, "SEO Health Score", 15, true), Dial(OverallScoreDialArc, ScoreNumText, 136, 58, 10, 34), ScoreGradeBadge, scoreStats),
+                Card(overCircleChart, T(seoHealthScoreTitle, "SEO Health Score", 15, true), Dial(OverallScoreDialArc, ScoreNumText, 136, 58, 10, 34), ScoreGradeBadge, scoreStats, howScoreLink),
                 Card(overSevenPillChart, Title("Category Scores"), CategoryScoresPanel),
                 Card(overRadarChart, Title("Score Radar"), RadarCanvas));
             seoHealthScoreTitle.HorizontalAlignment = HorizontalAlignment.Center;

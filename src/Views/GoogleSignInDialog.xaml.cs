@@ -5,6 +5,10 @@ using Ultimate_SEO_Checker.Models;
 
 namespace Ultimate_SEO_Checker.Views
 {
+    /// <summary>
+    /// Stands in for Google's own sign-in: the identity is built from the email typed here.
+    /// GoogleAuthService shows it, then logs in to the backend with the result.
+    /// </summary>
     public partial class GoogleSignInDialog : Window
     {
         public UserProfile? ResultProfile { get; private set; }
