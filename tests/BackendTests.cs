@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using SeoChecker.Backend;
@@ -81,7 +82,9 @@ namespace SeoChecker.Tests
             Assert.Equal(user.ApiToken, Restarted().CurrentUser.ApiToken);
 
             var history = HistoryService.Instance;
-            var first = await history.AddEntryAsync("https://one.example", 85, "Good");
+            var first = await history.AddEntryAsync("https://one.example", 85, "Good",
+                report: new SeoReport { Url = "https://one.example", OverallScore = 85 });
+            await history.AddEntryAsync("https://two.example", 55, "Fair");
             var second = await history.AddEntryAsync("https://two.example", 40, "Poor", 1, 2, 3);
             Assert.True(second!.DbId > first!.DbId);
 
@@ -91,6 +94,9 @@ namespace SeoChecker.Tests
             Assert.Equal(new[] { second.DbId, first.DbId }, fetched.Select(e => e.DbId));
             Assert.Equal(("https://two.example", 40, "Poor", 1, 2, 3),
                 (fetched[0].Url, fetched[0].OverallScore, fetched[0].GradeLabel, fetched[0].PassedCount, fetched[0].WarningCount, fetched[0].FailedCount));
+            // "View Report" reads the stored report back with default options.
+            var reopened = JsonSerializer.Deserialize<SeoReport>(fetched[1].ReportJson!);
+            Assert.Equal(("https://one.example", 85), (reopened!.Url, reopened.OverallScore));
 
             await history.DeleteEntryAsync(first.Id);
             Assert.Equal(new[] { second.DbId }, (await history.FetchHistoryFromDatabaseAsync()).Select(e => e.DbId));
@@ -137,7 +143,7 @@ namespace SeoChecker.Tests
         {
             await AppSettingsManager.Instance.SyncFromApiAsync(true);
             Assert.Equal("Ultimate SEO Checker", AppSettingsManager.Current.AppName);
-            Assert.False(AppSettingsManager.Current.EnableRatingPrompt);
+            Assert.True(AppSettingsManager.Current.EnableRatingPrompt);
         }
     }
 }

@@ -361,7 +361,10 @@ namespace Ultimate_SEO_Checker.Services
                         counts = new { passed = passed, warning = warning, failed = failed },
                         grade = gradeLabel,
                         gradeBgColor = entry.ScoreColor,
-                        gradeColor = entry.ScoreBg
+                        gradeColor = entry.ScoreBg,
+                        // The report goes as the already serialized JSON, so ApiHelper's camelCase
+                        // policy leaves its names as the C# ones that Deserialize<SeoReport> reads.
+                        reportData = entry.ReportJson != null ? JsonSerializer.Deserialize<JsonElement>(entry.ReportJson) : (JsonElement?)null
                     }
                 };
 

@@ -145,6 +145,8 @@ namespace SeoChecker.Backend
                         OverallScore = body.TryGetProperty("overall_score", out var score) ? score.Clone() : null,
                         SummeryChecks = body.TryGetProperty("summery_checks", out var checks) ? checks.Clone() : null
                     };
+                    // Like the app's own list: one row per address, the newest audit.
+                    history.RemoveAll(h => h.UserId == user.Id && h.AuditedUrl.Equals(url, StringComparison.OrdinalIgnoreCase));
                     history.Add(item);
                     return Results.Json(new { success = true, history = Entry(item) });
                 }
