@@ -620,9 +620,7 @@ namespace Ultimate_SEO_Checker
             ProfileAvatarBtn.Click += ProfileAvatar_Click;
             DropdownLogoutBtn.Click += DropdownLogout_Click;
             DropdownSignInBtn.Click += DropdownSignIn_Click;
-            DropdownPrivacyLink.MouseLeftButtonDown += PrivacyPolicy_Click;
             DropdownPrivacyLink.MouseLeftButtonUp += PrivacyPolicy_Click;
-            DropdownTermsLink.MouseLeftButtonDown += TermsOfService_Click;
             DropdownTermsLink.MouseLeftButtonUp += TermsOfService_Click;
             WindowMinimizeBtn.Click += MinimizeBtn_Click;
             WindowMaximizeBtn.Click += MaximizeBtn_Click;
@@ -670,9 +668,7 @@ namespace Ultimate_SEO_Checker
             OverviewViewFullEeatBtn.Click += ViewFullEeatAudit_Click;
 
             topOverlaySignInBtn.Click += SignIn_Click;
-            OverviewOverlayPrivacyLink.MouseLeftButtonDown += PrivacyPolicy_Click;
             OverviewOverlayPrivacyLink.MouseLeftButtonUp += PrivacyPolicy_Click;
-            OverviewOverlayTermsLink.MouseLeftButtonDown += TermsOfService_Click;
             OverviewOverlayTermsLink.MouseLeftButtonUp += TermsOfService_Click;
 
             FilterAllBtn.Click += FilterPill_Click;
@@ -693,20 +689,14 @@ namespace Ultimate_SEO_Checker
             HistorySignInBtn.Click += SignIn_Click;
 
             OverlaySignInBtn.Click += SignIn_Click;
-            OverlayPrivacyLink.MouseLeftButtonDown += PrivacyPolicy_Click;
             OverlayPrivacyLink.MouseLeftButtonUp += PrivacyPolicy_Click;
-            OverlayTermsLink.MouseLeftButtonDown += TermsOfService_Click;
             OverlayTermsLink.MouseLeftButtonUp += TermsOfService_Click;
 
-            parentCoLink.MouseLeftButtonDown += ParentCoLink_MouseLeftButtonUp;
             parentCoLink.MouseLeftButtonUp += ParentCoLink_MouseLeftButtonUp;
-            parentCoBorder.MouseLeftButtonDown += ParentCoLink_MouseLeftButtonUp;
             parentCoBorder.MouseLeftButtonUp += ParentCoLink_MouseLeftButtonUp;
 
             CancelSignInBtn.Click += CancelSignIn_Click;
-            LoadingPrivacyLink.MouseLeftButtonDown += PrivacyPolicy_Click;
             LoadingPrivacyLink.MouseLeftButtonUp += PrivacyPolicy_Click;
-            LoadingTermsLink.MouseLeftButtonDown += TermsOfService_Click;
             LoadingTermsLink.MouseLeftButtonUp += TermsOfService_Click;
         }
     }
