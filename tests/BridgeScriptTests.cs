@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Ultimate_SEO_Checker.Models;
 using Ultimate_SEO_Checker.Services;
@@ -9,7 +11,7 @@ namespace SeoChecker.Tests
     /// <summary>
     /// The engine's script (AppAssets/bridge_runner.js) run through SeoJsBridgeService, as an audit runs it.
     /// </summary>
-    // Every bridge run purges the temp files of any other, so bridge runs share one collection.
+    // Bridge runs share one collection, so the concurrent case below meets only its own temp files.
     [Collection("Bridge")]
     public class BridgeScriptTests
     {
@@ -91,6 +93,18 @@ namespace SeoChecker.Tests
             Assert.Equal(18, report.EeatChecks.Count);
             Assert.InRange(report.OverallScore, 1, 99);
             AssertCountsMatchTests(report);
+        }
+
+        [Fact]
+        public async Task AnAuditStartedWhileAnotherRunsLeavesTheOthersFilesAlone()
+        {
+            var first = SeoJsBridgeService.Instance.ExecuteBridgeAsync("<title>First</title>", "https://first.example/");
+            // The second starts once the first has written its page, while Node.js is still starting.
+            while (Directory.GetFiles(Path.GetTempPath(), "seo_audit_*.html").Length == 0) Thread.Sleep(1);
+            var second = SeoJsBridgeService.Instance.ExecuteBridgeAsync("<title>Second</title>", "https://second.example/");
+
+            Assert.Equal("https://first.example/", (await first)!.Url);
+            Assert.Equal("https://second.example/", (await second)!.Url);
         }
     }
 }

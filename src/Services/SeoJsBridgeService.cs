@@ -478,16 +478,18 @@ namespace Ultimate_SEO_Checker.Services
             try
             {
                 string temp = Path.GetTempPath();
-                // Deletes every file in the temp folder that matches the audit name patterns.
-                // Failures on single files or on the folder listing are ignored, so cleanup never
-                // stops an audit.
+                // Deletes the files in the temp folder that match the audit name patterns and are
+                // older than a minute. A run's files last no longer than its 20-second timeout, so
+                // younger ones may belong to a run still going. Failures on single files or on the
+                // folder listing are ignored, so cleanup never stops an audit.
+                DateTime cutoff = DateTime.UtcNow.AddMinutes(-1);
                 foreach (var file in Directory.GetFiles(temp, "seo_audit_*.html"))
                 {
-                    try { File.Delete(file); } catch { }
+                    try { if (File.GetLastWriteTimeUtc(file) < cutoff) File.Delete(file); } catch { }
                 }
                 foreach (var file in Directory.GetFiles(temp, "seo_out_*.json"))
                 {
-                    try { File.Delete(file); } catch { }
+                    try { if (File.GetLastWriteTimeUtc(file) < cutoff) File.Delete(file); } catch { }
                 }
             }
             catch { }
