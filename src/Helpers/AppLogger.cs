@@ -78,7 +78,8 @@ namespace Ultimate_SEO_Checker.Helpers
         }
 
         /// <summary>
-        /// Ensures the logging directory exists and has write permissions by granting Users access.
+        /// Ensures the logging directory exists and has write permissions by granting the current
+        /// user access.
         /// </summary>
         private static void EnsureDirectoryWritable(string dir)
         {
@@ -90,7 +91,8 @@ namespace Ultimate_SEO_Checker.Helpers
                     Directory.CreateDirectory(dir);
                 }
 
-                // Grant Users full access to the logs directory to avoid log blind spots.
+                // Grant the current user full access to the logs directory to avoid log blind spots;
+                // other local users keep only what the folder inherits.
                 var psi = new ProcessStartInfo("icacls")
                 {
                     CreateNoWindow = true,
@@ -100,7 +102,7 @@ namespace Ultimate_SEO_Checker.Helpers
                 // needs no manual quoting.
                 psi.ArgumentList.Add(dir);
                 psi.ArgumentList.Add("/grant");
-                psi.ArgumentList.Add("Users:(OI)(CI)F");
+                psi.ArgumentList.Add($"{Environment.UserDomainName}\\{Environment.UserName}:(OI)(CI)F");
                 psi.ArgumentList.Add("/t");
                 psi.ArgumentList.Add("/q");
                 using (var p = Process.Start(psi))
@@ -110,9 +112,10 @@ namespace Ultimate_SEO_Checker.Helpers
                     p?.WaitForExit();
                 }
             }
-            catch
+            catch when (Directory.Exists(dir))
             {
-                // Ignore ICACLS exceptions
+                // Ignore ICACLS exceptions. A folder that could not be created goes back to the
+                // caller, which falls back.
             }
         }
     }
