@@ -102,18 +102,18 @@ public partial class MainWindow : Window
 
     private async Task RefreshHistoryGridAsync()
     {
-        // Signed-out state: the badge reads 0 and clear is hidden. The table container stays
-        // visible while the empty, loading and signed-out panels are all collapsed, so the list
-        // keeps whatever rows it last held.
+        // Signed-out state: the badge reads 0 and clear is hidden. The previous user's rows are
+        // dropped and the table hidden; only the signed-out panel, with its sign-in button, shows.
         if (!GoogleAuthService.Instance.IsSignedIn)
         {
             BadgeHistoryText.Text = "0";
             if (BadgeHistoryBorder != null) BadgeHistoryBorder.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#4d7abb"));
             if (ClearHistoryBtn != null) ClearHistoryBtn.Visibility = Visibility.Collapsed;
-            if (HistoryTableContainer != null) HistoryTableContainer.Visibility = Visibility.Visible;
+            HistoryListPanel?.Children.Clear();
+            if (HistoryTableContainer != null) HistoryTableContainer.Visibility = Visibility.Collapsed;
             if (HistoryEmptyStatePanel != null) HistoryEmptyStatePanel.Visibility = Visibility.Collapsed;
             if (HistoryLoadingPanel != null) HistoryLoadingPanel.Visibility = Visibility.Collapsed;
-            if (HistorySignedOutStatePanel != null) HistorySignedOutStatePanel.Visibility = Visibility.Collapsed;
+            if (HistorySignedOutStatePanel != null) HistorySignedOutStatePanel.Visibility = Visibility.Visible;
             return;
         }
 
