@@ -325,12 +325,12 @@ namespace Ultimate_SEO_Checker.Services
             if (card == null || string.IsNullOrWhiteSpace(colorHex)) return;
             // The unknown hex throws here from ColorConverter before any state is changed.
             var normalBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(colorHex));
-            // For an attached card this plain brush is set and then used only until the following
-            // theme apply; the card keeps whatever brush it holds, and the tracked state brush is
-            // not reassigned here.
+            // An attached card gets its tracked state brush back, so hover and theme changes keep
+            // reaching the visible border.
             card.BorderBrush = normalBrush;
             if (_cardStates.TryGetValue(card, out var state))
             {
+                card.BorderBrush = state.BorderBrush;
                 state.NormalBorderHex = colorHex;
                 state.NormalBorderDarkHex = colorHex;
                 state.NormalBorderLightHex = colorHex;
@@ -368,8 +368,9 @@ namespace Ultimate_SEO_Checker.Services
                 snappedLiftY = liftY < 0 ? -1 : 1;
 
             // Without explicit border colours, the card's current XAML border is adopted as a
-            // fixed colour for both themes.
-            if (string.IsNullOrEmpty(normalBorderLightHex) && string.IsNullOrEmpty(normalBorderHex))
+            // fixed colour for both themes. An attached card shows its state's brushes in the
+            // current theme, so nothing is adopted from it.
+            if (string.IsNullOrEmpty(normalBorderLightHex) && string.IsNullOrEmpty(normalBorderHex) && !_cardStates.TryGetValue(card, out _))
             {
                 if (card.BorderBrush is SolidColorBrush sb && sb.Color.A > 0)
                 {
@@ -390,7 +391,7 @@ namespace Ultimate_SEO_Checker.Services
 
             // Same adoption for the background, into the light slot only; dark mode still uses
             // NormalBgDarkHex or the dark default.
-            if (string.IsNullOrEmpty(normalBgLightHex))
+            if (string.IsNullOrEmpty(normalBgLightHex) && !_cardStates.TryGetValue(card, out _))
             {
                 if (card.Background is SolidColorBrush sb && sb.Color.A > 0)
                 {
@@ -433,11 +434,12 @@ namespace Ultimate_SEO_Checker.Services
             };
 
             // An existing TransformGroup is reused, so transforms set up in XAML are kept; its
-            // first translate and scale are taken over.
+            // first translate and scale are taken over, and a translate it lacks is added to it.
             if (card.RenderTransform is TransformGroup tg)
             {
                 state.Translate = tg.Children.OfType<TranslateTransform>().FirstOrDefault() ?? new TranslateTransform();
                 state.Scale = tg.Children.OfType<ScaleTransform>().FirstOrDefault() ?? new ScaleTransform(1, 1);
+                if (!tg.Children.Contains(state.Translate)) tg.Children.Add(state.Translate);
             }
             else
             {
@@ -1612,8 +1614,8 @@ namespace Ultimate_SEO_Checker.Services
             TextOptions.SetTextRenderingMode(rowBorder, TextRenderingMode.ClearType);
             rowBorder.RenderTransformOrigin = new Point(0.5, 0.5);
 
-            // Re-attach updates stored values and re-applies the theme without adding handlers
-            // again.
+            // Re-attach updates stored values, which the handlers read, and re-applies the theme
+            // without adding handlers again.
             if (_tableRowStates.TryGetValue(rowBorder, out var existing))
             {
                 existing.NormalBgHex = normalBgHex;
@@ -1646,8 +1648,8 @@ namespace Ultimate_SEO_Checker.Services
                 state.IsHovered = true;
                 bool isDark = ThemeManager.Instance.IsDarkTheme;
                 // Two dark hover fills both map to the same light hover fill.
-                string themedHoverBgHex = (!isDark && (hoverBgHex.Equals("#0d2a52", StringComparison.OrdinalIgnoreCase) || hoverBgHex.Equals("#0c2447", StringComparison.OrdinalIgnoreCase))) ? "#f1f5f9" : hoverBgHex;
-                string themedHoverBorderHex = (!isDark && hoverBorderHex.Equals("#38bdf8", StringComparison.OrdinalIgnoreCase)) ? "#0284c7" : hoverBorderHex;
+                string themedHoverBgHex = (!isDark && (state.HoverBgHex.Equals("#0d2a52", StringComparison.OrdinalIgnoreCase) || state.HoverBgHex.Equals("#0c2447", StringComparison.OrdinalIgnoreCase))) ? "#f1f5f9" : state.HoverBgHex;
+                string themedHoverBorderHex = (!isDark && state.HoverBorderHex.Equals("#38bdf8", StringComparison.OrdinalIgnoreCase)) ? "#0284c7" : state.HoverBorderHex;
 
                 var hoverBgColor = (Color)ColorConverter.ConvertFromString(themedHoverBgHex);
                 var hoverBorderColor = (Color)ColorConverter.ConvertFromString(themedHoverBorderHex);
@@ -1658,7 +1660,7 @@ namespace Ultimate_SEO_Checker.Services
 
                 state.Translate.BeginAnimation(TranslateTransform.YProperty, new DoubleAnimation
                 {
-                    To = Math.Round(liftY),
+                    To = Math.Round(state.LiftY),
                     Duration = TimeSpan.FromMilliseconds(160),
                     EasingFunction = DefaultCubicEase
                 });
@@ -1701,8 +1703,8 @@ namespace Ultimate_SEO_Checker.Services
             {
                 state.IsHovered = false;
                 bool isDark = ThemeManager.Instance.IsDarkTheme;
-                string themedNormalBgHex = (!isDark && normalBgHex.Equals("#071a35", StringComparison.OrdinalIgnoreCase)) ? "#ffffff" : normalBgHex;
-                string themedNormalBorderHex = (!isDark && (normalBorderHex.Equals("#163761", StringComparison.OrdinalIgnoreCase) || normalBorderHex.Equals("#163966", StringComparison.OrdinalIgnoreCase))) ? "#e2e8f0" : normalBorderHex;
+                string themedNormalBgHex = (!isDark && state.NormalBgHex.Equals("#071a35", StringComparison.OrdinalIgnoreCase)) ? "#ffffff" : state.NormalBgHex;
+                string themedNormalBorderHex = (!isDark && (state.NormalBorderHex.Equals("#163761", StringComparison.OrdinalIgnoreCase) || state.NormalBorderHex.Equals("#163966", StringComparison.OrdinalIgnoreCase))) ? "#e2e8f0" : state.NormalBorderHex;
 
                 var curNormalBgColor = (Color)ColorConverter.ConvertFromString(themedNormalBgHex);
                 var curNormalBorderColor = (Color)ColorConverter.ConvertFromString(themedNormalBorderHex);
