@@ -159,9 +159,9 @@ namespace Ultimate_SEO_Checker
                 markerEllipses.Add(marker);
             }
             
-            // The polygon is added after the markers, so it is drawn on top of them in the
-            // canvas's child order.
-            RadarCanvas.Children.Add(dataPolygon);
+            // The polygon goes in just before the markers, so the dots are drawn on top of it and
+            // take the hover.
+            RadarCanvas.Children.Insert(RadarCanvas.Children.Count - markerEllipses.Count, dataPolygon);
             
             // Execute cinematic growth animations
             AnimationHelper.AnimateRadarChart(RadarCanvas, dataPolygon, markerEllipses, center, 0.75);

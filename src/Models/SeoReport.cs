@@ -259,9 +259,10 @@ namespace Ultimate_SEO_Checker.Models
         }
 
         /// <summary>
-        /// Formatted with the current culture, so month names follow the user's locale.
+        /// Generated is kept in UTC and shown in local time, formatted with the current culture,
+        /// so month names follow the user's locale.
         /// </summary>
-        public string FormattedDate => Generated.ToString("MMMM dd, yyyy");
+        public string FormattedDate => Generated.ToLocalTime().ToString("MMMM dd, yyyy");
     }
 
     public class EeatCheckItem

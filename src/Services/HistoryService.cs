@@ -360,8 +360,8 @@ namespace Ultimate_SEO_Checker.Services
                     {
                         counts = new { passed = passed, warning = warning, failed = failed },
                         grade = gradeLabel,
-                        gradeBgColor = entry.ScoreColor,
-                        gradeColor = entry.ScoreBg,
+                        gradeBgColor = entry.ScoreBg,
+                        gradeColor = entry.ScoreColor,
                         // The report goes as the already serialized JSON, so ApiHelper's camelCase
                         // policy leaves its names as the C# ones that Deserialize<SeoReport> reads.
                         reportData = entry.ReportJson != null ? JsonSerializer.Deserialize<JsonElement>(entry.ReportJson) : (JsonElement?)null
@@ -412,9 +412,9 @@ namespace Ultimate_SEO_Checker.Services
         public void AddEntry(string url, int score, string gradeLabel,
             int passed = 0, int warning = 0, int failed = 0, string? reportJson = null)
         {
-            // Fire-and-forget: the caller cannot await or see failures, and the list is changed on
-            // a pool thread while other code may be reading it.
-            _ = System.Threading.Tasks.Task.Run(async () =>
+            // Fire-and-forget: the caller cannot await or see failures. It runs on the caller's
+            // thread, not a pool thread, so the list is changed where the other code reads it.
+            _ = new Func<System.Threading.Tasks.Task>(async () =>
             {
                 SeoReport? report = null;
                 if (!string.IsNullOrEmpty(reportJson))
@@ -424,7 +424,7 @@ namespace Ultimate_SEO_Checker.Services
                     try { report = JsonSerializer.Deserialize<SeoReport>(reportJson); } catch { }
                 }
                 _ = await AddEntryAsync(url, score, gradeLabel, passed, warning, failed, report);
-            });
+            })();
         }
 
         /// <summary>
@@ -496,10 +496,10 @@ namespace Ultimate_SEO_Checker.Services
         /// </summary>
         public void DeleteEntry(string id)
         {
-            _ = System.Threading.Tasks.Task.Run(async () =>
+            _ = new Func<System.Threading.Tasks.Task>(async () =>
             {
                 await DeleteEntryAsync(id);
-            });
+            })();
         }
 
         /// <summary>
@@ -548,7 +548,8 @@ namespace Ultimate_SEO_Checker.Services
         /// </summary>
         public void ClearAll()
         {
-            // Clear and ClearAll both end in ClearAllAsync on a background task.
+            // Clear and ClearAll both end in ClearAllAsync, run without waiting on the caller's
+            // thread.
             Clear();
         }
 
@@ -557,10 +558,10 @@ namespace Ultimate_SEO_Checker.Services
         /// </summary>
         public void Clear()
         {
-            _ = System.Threading.Tasks.Task.Run(async () =>
+            _ = new Func<System.Threading.Tasks.Task>(async () =>
             {
                 await ClearAllAsync();
-            });
+            })();
         }
 
         /// <summary>

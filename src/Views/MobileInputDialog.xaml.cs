@@ -124,8 +124,9 @@ namespace Ultimate_SEO_Checker.Views
                     SelectCountry(target);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                SetErrorState($"Could not load countries: {ex.Message}");
             }
         }
 
@@ -499,10 +500,10 @@ namespace Ultimate_SEO_Checker.Views
 
         private void MobileInput_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Enter)
+            if (e.Key == Key.Enter && SaveBtn.IsEnabled)
             {
                 // Enter in the number field submits through the same path as the Save button, with
-                // the same checks.
+                // the same checks, and does nothing while that button is disabled by a save.
                 Save_Click(sender, e);
             }
             else if (e.Key == Key.Escape)
