@@ -91,7 +91,7 @@ namespace Ultimate_SEO_Checker
                 {
                     // Nearest-monitor lookup means a window that straddles screens centres on the
                     // one it mostly covers.
-                    var monitor = MonitorFromWindow(hwnd, 2 /* MONITOR_DEFAULTTONEAREST */);
+                    var monitor = MonitorFromWindow(hwnd, MONITOR_DEFAULTTONEAREST);
                     if (monitor != IntPtr.Zero)
                     {
                         var info = new MONITORINFO();
@@ -149,8 +149,8 @@ namespace Ultimate_SEO_Checker
                 var hwnd = new WindowInteropHelper(this).Handle;
                 if (hwnd != IntPtr.Zero)
                 {
-                    int preference = round ? 2 : 1; // DWMWCP_ROUND = 2, DWMWCP_DONOTROUND = 1
-                    DwmSetWindowAttribute(hwnd, 33, ref preference, 4);
+                    int preference = round ? DWMWCP_ROUND : DWMWCP_DONOTROUND;
+                    DwmSetWindowAttribute(hwnd, DWMWA_WINDOW_CORNER_PREFERENCE, ref preference, 4);
                 }
             }
             catch {}
@@ -198,7 +198,7 @@ namespace Ultimate_SEO_Checker
                 // taskbar stays visible. The offsets are taken relative to the monitor origin
                 // because ptMaxPosition is read in the monitor's own coordinates.
                 var mmi = (MINMAXINFO)Marshal.PtrToStructure(lParam, typeof(MINMAXINFO));
-                var monitor = MonitorFromWindow(hwnd, 2);
+                var monitor = MonitorFromWindow(hwnd, MONITOR_DEFAULTTONEAREST);
                 if (monitor != IntPtr.Zero)
                 {
                     var info = new MONITORINFO();
@@ -206,7 +206,7 @@ namespace Ultimate_SEO_Checker
                     if (GetMonitorInfo(monitor, ref info))
                     {
                         int borderWidth = GetSystemMetrics(SM_CXFRAME) + GetSystemMetrics(SM_CXPADDEDBORDER);
-                        int borderHeight = GetSystemMetrics(33) + GetSystemMetrics(SM_CXPADDEDBORDER);
+                        int borderHeight = GetSystemMetrics(SM_CYFRAME) + GetSystemMetrics(SM_CXPADDEDBORDER);
                         // A non-positive metric falls back to 8px so the overhang and margin never
                         // collapse to zero.
                         if (borderWidth <= 0) borderWidth = 8;
@@ -256,7 +256,7 @@ namespace Ultimate_SEO_Checker
                 if (RootWindowBorder != null)
                 {
                     int borderX = GetSystemMetrics(SM_CXFRAME) + GetSystemMetrics(SM_CXPADDEDBORDER);
-                    int borderY = GetSystemMetrics(33) + GetSystemMetrics(SM_CXPADDEDBORDER);
+                    int borderY = GetSystemMetrics(SM_CYFRAME) + GetSystemMetrics(SM_CXPADDEDBORDER);
                     // This is the same fallback as in WmGetMinMaxInfo; keep the two in step.
                     if (borderX <= 0) borderX = 8;
                     if (borderY <= 0) borderY = 8;
@@ -436,26 +436,26 @@ namespace Ultimate_SEO_Checker
             // The score colour comes from the badge's displayed text, so the text must be set
             // before this method is called.
             if (BadgeIssuesBorder != null && BadgeIssuesText != null)
-                BadgeIssuesBorder.Background = (Brush)GetScoreColorBrush(BadgeIssuesText.Text);
+                BadgeIssuesBorder.Background = GetScoreColorBrush(BadgeIssuesText.Text);
             if (BadgeOnpageBorder != null && BadgeOnpageText != null)
-                BadgeOnpageBorder.Background = (Brush)GetScoreColorBrush(BadgeOnpageText.Text);
+                BadgeOnpageBorder.Background = GetScoreColorBrush(BadgeOnpageText.Text);
             // The keywords and history badges use a fixed colour because they are not score-based.
             if (BadgeKeywordsBorder != null)
-                BadgeKeywordsBorder.Background = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString("#4d7abb"));
+                BadgeKeywordsBorder.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#4d7abb"));
             if (BadgeTechnicalBorder != null && BadgeTechnicalText != null)
-                BadgeTechnicalBorder.Background = (Brush)GetScoreColorBrush(BadgeTechnicalText.Text);
+                BadgeTechnicalBorder.Background = GetScoreColorBrush(BadgeTechnicalText.Text);
             if (BadgePerformanceBorder != null && BadgePerformanceText != null)
-                BadgePerformanceBorder.Background = (Brush)GetScoreColorBrush(BadgePerformanceText.Text);
+                BadgePerformanceBorder.Background = GetScoreColorBrush(BadgePerformanceText.Text);
             if (BadgeSecurityBorder != null && BadgeSecurityText != null)
-                BadgeSecurityBorder.Background = (Brush)GetScoreColorBrush(BadgeSecurityText.Text);
+                BadgeSecurityBorder.Background = GetScoreColorBrush(BadgeSecurityText.Text);
             if (BadgeMobileBorder != null && BadgeMobileText != null)
-                BadgeMobileBorder.Background = (Brush)GetScoreColorBrush(BadgeMobileText.Text);
+                BadgeMobileBorder.Background = GetScoreColorBrush(BadgeMobileText.Text);
             if (BadgeAdvancedBorder != null && BadgeAdvancedText != null)
-                BadgeAdvancedBorder.Background = (Brush)GetScoreColorBrush(BadgeAdvancedText.Text);
+                BadgeAdvancedBorder.Background = GetScoreColorBrush(BadgeAdvancedText.Text);
             if (BadgeEeatBorder != null && BadgeEeatText != null)
-                BadgeEeatBorder.Background = (Brush)GetScoreColorBrush(BadgeEeatText.Text);
+                BadgeEeatBorder.Background = GetScoreColorBrush(BadgeEeatText.Text);
             if (BadgeHistoryBorder != null)
-                BadgeHistoryBorder.Background = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString("#4d7abb"));
+                BadgeHistoryBorder.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#4d7abb"));
         }
     }
 }

@@ -85,8 +85,8 @@ namespace Ultimate_SEO_Checker
                 Width = 20,
                 Height = 20,
                 CornerRadius = new CornerRadius(10),
-                Background = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(circleBgHex)),
-                BorderBrush = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(circleBorderHex)),
+                Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(circleBgHex)),
+                BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(circleBorderHex)),
                 BorderThickness = new Thickness(1),
                 Margin = new Thickness(0, 0, 8, 0),
                 VerticalAlignment = VerticalAlignment.Center,
@@ -95,7 +95,7 @@ namespace Ultimate_SEO_Checker
                     Text = circleIcon,
                     FontSize = iconFontSize,
                     FontWeight = FontWeights.ExtraBold,
-                    Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(circleFgHex)),
+                    Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(circleFgHex)),
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Center,
                     VerticalAlignment = VerticalAlignment.Center,
                     Margin = new Thickness(0, iconTopMargin, 0, 0)
@@ -118,8 +118,8 @@ namespace Ultimate_SEO_Checker
 
             Border badge = new Border
             {
-                Background = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(badgeBgHex)),
-                BorderBrush = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(badgeBorderHex)),
+                Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(badgeBgHex)),
+                BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(badgeBorderHex)),
                 BorderThickness = new Thickness(1),
                 CornerRadius = new CornerRadius(10),
                 Padding = new Thickness(8, 2, 8, 2),
@@ -129,7 +129,7 @@ namespace Ultimate_SEO_Checker
                     Text = badgeText,
                     FontSize = 9.5,
                     FontWeight = FontWeights.ExtraBold,
-                    Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(badgeFgHex))
+                    Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(badgeFgHex))
                 }
             };
             Grid.SetColumn(badge, 1);
@@ -146,8 +146,8 @@ namespace Ultimate_SEO_Checker
 
             Border evPill = new Border
             {
-                Background = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(evPillBgHex)),
-                BorderBrush = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(evPillBorderHex)),
+                Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(evPillBgHex)),
+                BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(evPillBorderHex)),
                 BorderThickness = new Thickness(1),
                 CornerRadius = new CornerRadius(6),
                 Padding = new Thickness(8, 5, 8, 5),
@@ -160,7 +160,7 @@ namespace Ultimate_SEO_Checker
                 Text = "DETECTED: ",
                 FontSize = 10.5,
                 FontWeight = FontWeights.Bold,
-                Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(evPillLabelHex)),
+                Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(evPillLabelHex)),
                 VerticalAlignment = VerticalAlignment.Center
             });
             evStack.Children.Add(new TextBlock
@@ -169,7 +169,7 @@ namespace Ultimate_SEO_Checker
                 FontSize = 11,
                 FontWeight = FontWeights.Bold,
                 FontFamily = new FontFamily("Consolas, Segoe UI Mono, monospace"),
-                Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(evPillValHex)),
+                Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(evPillValHex)),
                 VerticalAlignment = VerticalAlignment.Center
             });
             evPill.Child = evStack;
@@ -197,8 +197,8 @@ namespace Ultimate_SEO_Checker
 
                 Border recommendationBorder = new Border
                 {
-                    Background = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(recBgHex)),
-                    BorderBrush = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(recBorderHex)),
+                    Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(recBgHex)),
+                    BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(recBorderHex)),
                     BorderThickness = new Thickness(1),
                     CornerRadius = new CornerRadius(6),
                     Padding = new Thickness(10, 8, 10, 8),
@@ -207,14 +207,14 @@ namespace Ultimate_SEO_Checker
                 TextBlock recommendationTxt = new TextBlock
                 {
                     FontSize = 11.5,
-                    Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(recTxtHex)),
+                    Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(recTxtHex)),
                     TextWrapping = TextWrapping.Wrap,
                     LineHeight = 16
                 };
                 recommendationTxt.Inlines.Add(new System.Windows.Documents.Run("Recommended Fix: ")
                 {
                     FontWeight = FontWeights.ExtraBold,
-                    Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString(recLabelHex))
+                    Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(recLabelHex))
                 });
                 recommendationTxt.Inlines.Add(new System.Windows.Documents.Run(item.Recommendation));
                 recommendationBorder.Child = recommendationTxt;
@@ -282,7 +282,7 @@ namespace Ultimate_SEO_Checker
                 Border emptyState = new Border
                 {
                     Background = Brushes.White,
-                    BorderBrush = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString("#e2e8f0")),
+                    BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#e2e8f0")),
                     BorderThickness = new Thickness(1.5),
                     CornerRadius = new CornerRadius(12),
                     Padding = new Thickness(24),
@@ -290,7 +290,7 @@ namespace Ultimate_SEO_Checker
                     Child = new TextBlock
                     {
                         Text = "✓ Zero diagnostic issues found matching filter criteria!",
-                        Foreground = (Brush)new SolidColorBrush((Color)ColorConverter.ConvertFromString("#16a34a")),
+                        Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#16a34a")),
                         FontSize = 13.5,
                         FontWeight = FontWeights.Bold,
                         HorizontalAlignment = System.Windows.HorizontalAlignment.Center
