@@ -255,13 +255,9 @@ namespace Ultimate_SEO_Checker
         internal Border OverviewClsCard = new Border();
         internal TextBlock ClsEstimatedText = new TextBlock();
         internal ProgressBar ClsProgressBar = new ProgressBar();
-        /// <summary>
-        /// The INP card's text and bar fields are named Mobile. Code filling the INP card has to
-        /// use MobileEstimatedText and MobileProgressBar.
-        /// </summary>
         internal Border OverviewInpCard = new Border();
-        internal TextBlock MobileEstimatedText = new TextBlock();
-        internal ProgressBar MobileProgressBar = new ProgressBar();
+        internal TextBlock InpEstimatedText = new TextBlock();
+        internal ProgressBar InpProgressBar = new ProgressBar();
         internal Button ViewFullPerformanceBtn = new Button();
         internal Border oveSrcSc = new Border();
         internal TextBlock SerpTitleLenText = new TextBlock();

@@ -36,7 +36,7 @@ namespace Ultimate_SEO_Checker
         /// Creates a pass/fail indicator — a check mark for passed items,
         /// an X for failed items.
         /// </summary>
-        internal static System.Windows.Controls.TextBlock CreateCrumb(bool ok)
+        internal static System.Windows.Controls.TextBlock CreatePassFailMark(bool ok)
         {
             // Returns a new TextBlock on every call, so one indicator is never shared between two
             // parents.

@@ -36,7 +36,7 @@ namespace Ultimate_SEO_Checker
                 ProfileDropdownPopup.PlacementTarget = ProfileAvatarBtn;
                 // Custom placement hands all positioning to the callback above.
                 ProfileDropdownPopup.Placement = PlacementMode.Custom;
-                ProfileDropdownPopup.CustomPopupPlacementCallback = new CustomPopupPlacementCallback(ProfileDropdown_CustomPlacement);
+                ProfileDropdownPopup.CustomPopupPlacementCallback = ProfileDropdown_CustomPlacement;
                 // Offsets stay zero because WPF adds them on top of the callback's point, which
                 // would shift the dropdown twice.
                 ProfileDropdownPopup.HorizontalOffset = 0;
@@ -431,9 +431,9 @@ namespace Ultimate_SEO_Checker
                 ApplyUserAvatar(user, true);
                 if (ProfileAvatarBtn != null)
                     ProfileAvatarBtn.ToolTip = $"{user.Name} (Account Profile)";
-                // Signing in enables the nav tabs and hides the three unlock overlays. Signing out
-                // only disables the tabs and leaves the overlays as they were.
-                EnableAllNavTabs(true);
+                // Signing in unlocks the nav tabs and hides the three unlock overlays. Signing out
+                // only locks the tabs and leaves the overlays as they were.
+                UpdateNavTabLocks(true);
                 if (OverviewUnlockPromptBorder != null) OverviewUnlockPromptBorder.Visibility = Visibility.Collapsed;
                 if (DetailedSectionsOverlay != null) DetailedSectionsOverlay.Visibility = Visibility.Collapsed;
                 if (UnlockOverlayBorder != null) UnlockOverlayBorder.Visibility = Visibility.Collapsed;
@@ -451,7 +451,7 @@ namespace Ultimate_SEO_Checker
                 ApplyUserAvatar(user, false);
                 if (ProfileAvatarBtn != null)
                     ProfileAvatarBtn.ToolTip = "Account & Sign In";
-                EnableAllNavTabs(false);
+                UpdateNavTabLocks(false);
                 
                 if (string.IsNullOrEmpty(_activeTabId))
                 {

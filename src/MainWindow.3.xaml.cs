@@ -102,16 +102,16 @@ namespace Ultimate_SEO_Checker
             {
                 if (ScanningStepsPanel.Children[i] is Border b && b.Tag as string == "PLACEHOLDER")
                 {
-                    var dataContext = b.DataContext as string;
-                    if (dataContext != null)
+                    var placeholderText = b.DataContext as string;
+                    if (placeholderText != null)
                     {
                         // The match is case-insensitive and works both ways. For example, a
                         // placeholder "Fetching page" matches the step "Fetching page HTML". An
                         // empty stepText matches the first placeholder, and a null stepText throws
                         // from Contains.
-                        if (string.Equals(dataContext, stepText, StringComparison.OrdinalIgnoreCase) ||
-                            dataContext.Contains(stepText, StringComparison.OrdinalIgnoreCase) ||
-                            stepText.Contains(dataContext, StringComparison.OrdinalIgnoreCase))
+                        if (string.Equals(placeholderText, stepText, StringComparison.OrdinalIgnoreCase) ||
+                            placeholderText.Contains(stepText, StringComparison.OrdinalIgnoreCase) ||
+                            stepText.Contains(placeholderText, StringComparison.OrdinalIgnoreCase))
                         {
                             matchIndex = i;
                             break;

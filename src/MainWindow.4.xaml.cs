@@ -269,13 +269,13 @@ namespace Ultimate_SEO_Checker
             AnimationHelper.AnimateProgressBar(ClsProgressBar, clsScore, 0.85, 0.15);
 
             // INP
-            MobileEstimatedText.Text = !string.IsNullOrWhiteSpace(report.InpValue) ? report.InpValue : "180ms";
+            InpEstimatedText.Text = !string.IsNullOrWhiteSpace(report.InpValue) ? report.InpValue : "180ms";
             // INP has three tiers, where the other metrics have two: 90 for GOOD, 65 for
             // Needs Work, 40 for anything else. ClsStatus and InpStatus must be non-null
             // for the same reason as LcpStatus.
             double inpScore = report.InpStatus.Equals("GOOD", StringComparison.OrdinalIgnoreCase) ? 90 : (report.InpStatus.Equals("Needs Work", StringComparison.OrdinalIgnoreCase) ? 65 : 40);
-            MobileProgressBar.Foreground = GetScoreColorBrush(inpScore);
-            AnimationHelper.AnimateProgressBar(MobileProgressBar, inpScore, 0.85, 0.2);
+            InpProgressBar.Foreground = GetScoreColorBrush(inpScore);
+            AnimationHelper.AnimateProgressBar(InpProgressBar, inpScore, 0.85, 0.2);
 
             // Update Google SERP Preview
             SerpUrlText.Text = report.Url;

@@ -70,11 +70,11 @@ namespace Ultimate_SEO_Checker
                     HorizontalAlignment = HorizontalAlignment.Stretch
                 };
 
-                var innerRows = new Grid();
+                var barGrid = new Grid();
                 // The fill and remainder are star columns whose weights add up to 100, so the fill
                 // takes fillWidth percent of the track at any panel width.
-                innerRows.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(fillWidth, GridUnitType.Star) });
-                innerRows.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(remainderWidth, GridUnitType.Star) });
+                barGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(fillWidth, GridUnitType.Star) });
+                barGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(remainderWidth, GridUnitType.Star) });
 
                 var barFill = new Border
                 {
@@ -96,9 +96,9 @@ namespace Ultimate_SEO_Checker
                 };
                 barFill.Child = barText;
                 Grid.SetColumn(barFill, 0);
-                innerRows.Children.Add(barFill);
+                barGrid.Children.Add(barFill);
 
-                barBackground.Child = innerRows;
+                barBackground.Child = barGrid;
                 Grid.SetColumn(barBackground, 1);
 
                 row.Children.Add(countLabel);
@@ -201,29 +201,29 @@ namespace Ultimate_SEO_Checker
 
                     // Mark order must match the column headers: title, description, H1, other
                     // headings, body, URL.
-                    var t1 = CreateCrumb(item.InTitle);
-                    Grid.SetColumn(t1, 1);
-                    row.Children.Add(t1);
+                    var titleMark = CreatePassFailMark(item.InTitle);
+                    Grid.SetColumn(titleMark, 1);
+                    row.Children.Add(titleMark);
 
-                    var t2 = CreateCrumb(item.InDescription);
-                    Grid.SetColumn(t2, 2);
-                    row.Children.Add(t2);
+                    var descriptionMark = CreatePassFailMark(item.InDescription);
+                    Grid.SetColumn(descriptionMark, 2);
+                    row.Children.Add(descriptionMark);
 
-                    var t3 = CreateCrumb(item.InH1);
-                    Grid.SetColumn(t3, 3);
-                    row.Children.Add(t3);
+                    var h1Mark = CreatePassFailMark(item.InH1);
+                    Grid.SetColumn(h1Mark, 3);
+                    row.Children.Add(h1Mark);
 
-                    var t4 = CreateCrumb(item.InHeadings);
-                    Grid.SetColumn(t4, 4);
-                    row.Children.Add(t4);
+                    var headingsMark = CreatePassFailMark(item.InHeadings);
+                    Grid.SetColumn(headingsMark, 4);
+                    row.Children.Add(headingsMark);
 
-                    var t5 = CreateCrumb(item.InBody);
-                    Grid.SetColumn(t5, 5);
-                    row.Children.Add(t5);
+                    var bodyMark = CreatePassFailMark(item.InBody);
+                    Grid.SetColumn(bodyMark, 5);
+                    row.Children.Add(bodyMark);
 
-                    var t6 = CreateCrumb(item.InUrl);
-                    Grid.SetColumn(t6, 6);
-                    row.Children.Add(t6);
+                    var urlMark = CreatePassFailMark(item.InUrl);
+                    Grid.SetColumn(urlMark, 6);
+                    row.Children.Add(urlMark);
 
                     var rowBorder = new Border
                     {

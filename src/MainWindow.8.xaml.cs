@@ -310,12 +310,8 @@ namespace Ultimate_SEO_Checker
 
                 for (int idx = 0; idx < sortedResults.Count; idx++)
                 {
-                    // The even flag is always false here, so every card is built with the same
-                    // alternating style regardless of its index.
-                    bool isEven = false;
-                    var result = sortedResults[idx];
-                    var card = CreateTestCard(result, isEven);
-                    IssuesTestCardsPanel.Children.Add(card);
+                    // Every card starts collapsed.
+                    IssuesTestCardsPanel.Children.Add(CreateTestCard(sortedResults[idx], isOpen: false));
                 }
             }
         }
@@ -339,7 +335,7 @@ namespace Ultimate_SEO_Checker
                     // Clearing a non-empty search box raises TextChanged, and that handler re-runs
                     // the filter, so the else branch is needed only when the box is already empty;
                     // calling ApplyIssuesFilter here too would rebuild the card list twice.
-                    TestSearchBox.Clear(); // Trigger TextChanged handler which triggers ApplyFilter
+                    TestSearchBox.Clear(); // Trigger TextChanged handler which triggers ApplyIssuesFilter
                 }
                 else
                 {

@@ -49,11 +49,11 @@ public partial class MainWindow : Window
     }
 
     /// <summary>
-    /// Despite the name, every tab is enabled whatever isUnlocked says; the flag only picks the
+    /// Every tab is enabled whatever isUnlocked says; the flag only picks the
     /// tooltip and lock icon. Signed-out users can still open each tab and see the locked prompt
     /// there.
     /// </summary>
-    private void EnableAllNavTabs(bool isUnlocked)
+    private void UpdateNavTabLocks(bool isUnlocked)
     {
         // Overview is left out on purpose by the shown list: it never gets a lock icon or the
         // sign-in tooltip. A new tab needs a pair here, or it keeps whatever lock state the XAML
@@ -178,13 +178,12 @@ public partial class MainWindow : Window
                     Background = Brushes.Transparent,
                     Cursor = System.Windows.Input.Cursors.Hand
                 };
-                string darkNormalBg = isDark ? "#071a35" : "#ffffff";
-                string darkHoveredBg = isDark ? "#0c2447" : "#f1f5f9";
-                string darkNormalBorder = historyBorderHex;
-                string darkHoveredBorder = isDark ? "#38bdf8" : "#0284c7";
+                string normalBg = isDark ? "#071a35" : "#ffffff";
+                string hoveredBg = isDark ? "#0c2447" : "#f1f5f9";
+                string hoveredBorder = isDark ? "#38bdf8" : "#0284c7";
                 // Normal and hover colors for the row border and background; the last two
                 // arguments are passed through as given.
-                AnimationHelper.AttachTableRowHover(row, darkNormalBg, darkHoveredBg, darkNormalBorder, darkHoveredBorder, -1, 1.0);
+                AnimationHelper.AttachTableRowHover(row, normalBg, hoveredBg, historyBorderHex, hoveredBorder, -1, 1.0);
                 var grid = new Grid();
                 // Five star columns in the ratio 2.4 : 1.6 : 1.3 : 1.8 : 1.2 (total 8.3), so the
                 // URL takes about 29% of the row width and the actions about 14%.

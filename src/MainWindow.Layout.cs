@@ -305,7 +305,7 @@ namespace Ultimate_SEO_Checker
                 Card(oveVitaFix, TitleRow("Core Web Vitals", Pill(CwvOverallStatusPill, CwvOverallStatusText)),
                     Vital(OverviewLcpCard, "LCP · Largest Contentful Paint", LcpEstimatedText, LcpProgressBar),
                     Vital(OverviewClsCard, "CLS · Cumulative Layout Shift", ClsEstimatedText, ClsProgressBar),
-                    Vital(OverviewInpCard, "INP · Interaction to Next Paint", MobileEstimatedText, MobileProgressBar),
+                    Vital(OverviewInpCard, "INP · Interaction to Next Paint", InpEstimatedText, InpProgressBar),
                     Btn(ViewFullPerformanceBtn, "Full performance report →")),
                 Card(oveSrcSc, TitleRow("Google Search Preview", Muted(T(SerpTitleLenText, "", 11.5))), T(SerpUrlText, "", 12), T(SerpTitleText, "", 16), Muted(T(SerpDescText, "", 12.5)), Btn(ViewFullSnippetBtn, "Open SERP preview →")));
             foreach (var b in new[] { ViewAllIssuesBtn, ViewFullPerformanceBtn, ViewFullSnippetBtn }) b.HorizontalAlignment = HorizontalAlignment.Left;

@@ -138,23 +138,23 @@ namespace Ultimate_SEO_Checker
         {
             // The outer ring turns clockwise in 0.95 s and the inner ring counter-clockwise in 1.5
             // s. The different periods keep the two rings from lining up.
-            var xRotate = new System.Windows.Media.Animation.DoubleAnimation
+            var outerRingSpin = new System.Windows.Media.Animation.DoubleAnimation
             {
                 From = 0,
                 To = 360,
                 Duration = new Duration(TimeSpan.FromSeconds(0.95)),
                 RepeatBehavior = System.Windows.Media.Animation.RepeatBehavior.Forever,
             };
-            unchecked { BodyLoadingSpinnerRotate?.BeginAnimation(System.Windows.Media.RotateTransform.AngleProperty, xRotate); }
+            BodyLoadingSpinnerRotate?.BeginAnimation(System.Windows.Media.RotateTransform.AngleProperty, outerRingSpin);
 
-            var iRotate = new System.Windows.Media.Animation.DoubleAnimation
+            var innerRingSpin = new System.Windows.Media.Animation.DoubleAnimation
             {
                 From = 360,
                 To = 0,
                 Duration = new Duration(TimeSpan.FromSeconds(1.5)),
                 RepeatBehavior = System.Windows.Media.Animation.RepeatBehavior.Forever,
             };
-            unchecked { BodyLoadingInnerRotate?.BeginAnimation(System.Windows.Media.RotateTransform.AngleProperty, iRotate); }
+            BodyLoadingInnerRotate?.BeginAnimation(System.Windows.Media.RotateTransform.AngleProperty, innerRingSpin);
 
             var logoScale = new System.Windows.Media.Animation.DoubleAnimation
             {
@@ -166,8 +166,8 @@ namespace Ultimate_SEO_Checker
             };
             // The same animation drives both axes so the logo pulses uniformly between 94% and
             // 106%.
-            unchecked { GoogleLogoScale?.BeginAnimation(System.Windows.Media.ScaleTransform.ScaleXProperty, logoScale); }
-            unchecked { GoogleLogoScale?.BeginAnimation(System.Windows.Media.ScaleTransform.ScaleYProperty, logoScale); }
+            GoogleLogoScale?.BeginAnimation(System.Windows.Media.ScaleTransform.ScaleXProperty, logoScale);
+            GoogleLogoScale?.BeginAnimation(System.Windows.Media.ScaleTransform.ScaleYProperty, logoScale);
 
             // Sweeps the shimmer from −100 to 320 DIPs so it enters and leaves the progress bar
             // fully off-edge.
@@ -178,7 +178,7 @@ namespace Ultimate_SEO_Checker
                 Duration = new Duration(TimeSpan.FromSeconds(1.6)),
                 RepeatBehavior = System.Windows.Media.Animation.RepeatBehavior.Forever,
             };
-            unchecked { ShimmerProgressTranslate?.BeginAnimation(System.Windows.Media.TranslateTransform.XProperty, shimmerAnim); }
+            ShimmerProgressTranslate?.BeginAnimation(System.Windows.Media.TranslateTransform.XProperty, shimmerAnim);
 
             var dotPulse = new System.Windows.Media.Animation.DoubleAnimation
             {
@@ -188,22 +188,19 @@ namespace Ultimate_SEO_Checker
                 Duration = new Duration(TimeSpan.FromSeconds(0.7)),
                 RepeatBehavior = System.Windows.Media.Animation.RepeatBehavior.Forever,
             };
-            unchecked { PulsingStatusDot?.BeginAnimation(System.Windows.UIElement.OpacityProperty, dotPulse); }
+            PulsingStatusDot?.BeginAnimation(System.Windows.UIElement.OpacityProperty, dotPulse);
         }
 
         private void StopSignInSpinner()
         {
             // Passing null removes each animation, and the properties fall back to their base
             // values. Calling this when nothing is running does nothing.
-            unchecked
-            {
-                BodyLoadingSpinnerRotate?.BeginAnimation(System.Windows.Media.RotateTransform.AngleProperty, null);
-                BodyLoadingInnerRotate?.BeginAnimation(System.Windows.Media.RotateTransform.AngleProperty, null);
-                GoogleLogoScale?.BeginAnimation(System.Windows.Media.ScaleTransform.ScaleXProperty, null);
-                GoogleLogoScale?.BeginAnimation(System.Windows.Media.ScaleTransform.ScaleYProperty, null);
-                ShimmerProgressTranslate?.BeginAnimation(System.Windows.Media.TranslateTransform.XProperty, null);
-                PulsingStatusDot?.BeginAnimation(System.Windows.UIElement.OpacityProperty, null);
-            }
+            BodyLoadingSpinnerRotate?.BeginAnimation(System.Windows.Media.RotateTransform.AngleProperty, null);
+            BodyLoadingInnerRotate?.BeginAnimation(System.Windows.Media.RotateTransform.AngleProperty, null);
+            GoogleLogoScale?.BeginAnimation(System.Windows.Media.ScaleTransform.ScaleXProperty, null);
+            GoogleLogoScale?.BeginAnimation(System.Windows.Media.ScaleTransform.ScaleYProperty, null);
+            ShimmerProgressTranslate?.BeginAnimation(System.Windows.Media.TranslateTransform.XProperty, null);
+            PulsingStatusDot?.BeginAnimation(System.Windows.UIElement.OpacityProperty, null);
         }
 
         private void CancelSignIn_Click(object sender, RoutedEventArgs e)
@@ -358,16 +355,16 @@ namespace Ultimate_SEO_Checker
                         // PointToScreen returns device pixels but Left and Top are in DIPs.
                         // Without a composition target the scale falls back to 1:1. At 150%
                         // scaling M11 is 1.5, so screen pixel 1500 becomes 1000 DIPs.
-                        double dx = 1.0, dy = 1.0;
+                        double dpiX = 1.0, dpiY = 1.0;
                         if (source?.CompositionTarget != null)
                         {
-                            dx = source.CompositionTarget.TransformToDevice.M11;
-                            dy = source.CompositionTarget.TransformToDevice.M22;
+                            dpiX = source.CompositionTarget.TransformToDevice.M11;
+                            dpiY = source.CompositionTarget.TransformToDevice.M22;
                         }
 
                         System.Windows.Point screenPos = this.PointToScreen(currentPos);
-                        double mouseXInDips = screenPos.X / dx;
-                        double mouseYInDips = screenPos.Y / dy;
+                        double mouseXInDips = screenPos.X / dpiX;
+                        double mouseYInDips = screenPos.Y / dpiY;
 
                         // Fraction of the width where the grab happened. Math.Max guards against
                         // dividing by zero before layout has produced an ActualWidth.

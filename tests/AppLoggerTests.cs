@@ -24,9 +24,9 @@ namespace SeoChecker.Tests
             var context = new AssemblyLoadContext("logger", isCollectible: true);
             try
             {
-                var logger = context.LoadFromAssemblyPath(typeof(AppLogger).Assembly.Location).GetType(typeof(AppLogger).FullName!)!;
+                var loggerType = context.LoadFromAssemblyPath(typeof(AppLogger).Assembly.Location).GetType(typeof(AppLogger).FullName!)!;
                 string message = "logged " + Guid.NewGuid();
-                logger.GetMethod(nameof(AppLogger.Log))!.Invoke(null, new object[] { message });
+                loggerType.GetMethod(nameof(AppLogger.Log))!.Invoke(null, new object[] { message });
 
                 string fallback = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "UltimateSEOChecker", "logs", "app.log");
                 Assert.Contains(message, File.ReadAllText(fallback));

@@ -358,20 +358,19 @@ namespace Ultimate_SEO_Checker.Services
                 }).ToList();
 
                 // Count check stats per dimension
-                var expChecks = bridge.EeatChecks.Where(c => c.Dim == "experience").ToList();
-                // This list holds the "expertise" checks. It feeds the EeatExt* fields below.
-                var expState = bridge.EeatChecks.Where(c => c.Dim == "expertise").ToList();
+                var experienceChecks = bridge.EeatChecks.Where(c => c.Dim == "experience").ToList();
+                var expertiseChecks = bridge.EeatChecks.Where(c => c.Dim == "expertise").ToList();
                 var authChecks = bridge.EeatChecks.Where(c => c.Dim == "authoritativeness").ToList();
                 var trustChecks = bridge.EeatChecks.Where(c => c.Dim == "trustworthiness").ToList();
 
-                report.EeatExpPassed = expChecks.Count(c => c.Status == "passed");
+                report.EeatExpPassed = experienceChecks.Count(c => c.Status == "passed");
                 // When a dimension has no checks, the total falls back to a fixed count (3, 4, 4
                 // and 7 for the four dimensions). The display then reads 0 of N rather than 0 of
                 // 0.
-                report.EeatExpTotal = expChecks.Count > 0 ? expChecks.Count : 3;
+                report.EeatExpTotal = experienceChecks.Count > 0 ? experienceChecks.Count : 3;
 
-                report.EeatExtPassed = expState.Count(c => c.Status == "passed");
-                report.EeatExtTotal = expState.Count > 0 ? expState.Count : 4;
+                report.EeatExtPassed = expertiseChecks.Count(c => c.Status == "passed");
+                report.EeatExtTotal = expertiseChecks.Count > 0 ? expertiseChecks.Count : 4;
 
                 report.EeatAuthPassed = authChecks.Count(c => c.Status == "passed");
                 report.EeatAuthTotal = authChecks.Count > 0 ? authChecks.Count : 4;
