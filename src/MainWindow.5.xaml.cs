@@ -16,8 +16,7 @@ namespace Ultimate_SEO_Checker
     {
         private Border CreateTestCard(SeoTestResult test, bool isOpen = false)
         {
-            var tm = ThemeManager.Instance;
-            bool darkTheme = tm.IsDarkTheme;
+            bool darkTheme = ThemeManager.Instance.IsDarkTheme;
 
             // An open card gets the accent border at 1.5; a closed card gets the muted border at
             // 1.2. The click handler reapplies these same pairs.

@@ -120,8 +120,7 @@ namespace Ultimate_SEO_Checker
                 arc.StrokeThickness = stroke; arc.StrokeStartLineCap = arc.StrokeEndLineCap = PenLineCap.Round; arc.Stretch = Stretch.None;
                 var track = new Ellipse { Width = 2 * r + stroke, Height = 2 * r + stroke, StrokeThickness = stroke, Stroke = new SolidColorBrush(Color.FromArgb(0x33, 0x80, 0x80, 0x80)) };
                 T(score, "0", fontSize, true).HorizontalAlignment = HorizontalAlignment.Center;
-                var g = Layer(new Grid { Width = box, Height = box, HorizontalAlignment = HorizontalAlignment.Center }, track, arc, score);
-                return g;
+                return Layer(new Grid { Width = box, Height = box, HorizontalAlignment = HorizontalAlignment.Center }, track, arc, score);
             }
             static Border SectionHead(Border card, string title, Border scoreBorder, TextBlock scoreBadge) => Card(card, Cols("*,Auto", Title(title, 20), Pill(scoreBorder, scoreBadge)));
             static StackPanel Stat(TextBlock value, string label) => V(T(value, "0", 20, true), Muted(New(label, 11.5)));

@@ -15,12 +15,6 @@ using WinPoint = System.Windows.Point;
 using WinCanvas = System.Windows.Controls.Canvas;
 using WinRoutedEventArgs = System.Windows.RoutedEventArgs;
 using WinButton = System.Windows.Controls.Button;
-using WinMediaEllipse = System.Windows.Shapes.Ellipse;
-using WinMediaLine = System.Windows.Shapes.Line;
-using WinMediaPath = System.Windows.Shapes.Path;
-using WinMediaPolygon = System.Windows.Shapes.Polygon;
-using WinMediaPolyLine = System.Windows.Shapes.Polyline;
-using WinMediaRectangle = System.Windows.Shapes.Rectangle;
 using Ultimate_SEO_Checker.Models;
 using Ultimate_SEO_Checker.Services;
 
@@ -112,7 +106,7 @@ namespace Ultimate_SEO_Checker
             }
 
             // 3. Draw animated data polygon
-            var dataPolygon = new WinMediaPolygon
+            var dataPolygon = new Polygon
             {
                 Stroke = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#00e5ff")),
                 StrokeThickness = 2.0,
@@ -197,7 +191,7 @@ namespace Ultimate_SEO_Checker
                 VerticalAlignment = VerticalAlignment.Center
             };
 
-            var path = new WinMediaPath
+            var path = new WinPath
             {
                 HorizontalAlignment = HorizontalAlignment.Center,
                 VerticalAlignment = VerticalAlignment.Center,

@@ -1002,8 +1002,7 @@ namespace Ultimate_SEO_Checker.Services
         {
             if (arcPath == null || targetPct <= 0) return;
 
-            var brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(colorHex));
-            arcPath.Stroke = brush;
+            arcPath.Stroke = new SolidColorBrush((Color)ColorConverter.ConvertFromString(colorHex));
             if (arcPath.Effect is DropShadowEffect ds)
             {
                 // The glow colour follows the final score, not the value being counted through.

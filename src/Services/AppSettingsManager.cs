@@ -191,8 +191,7 @@ public class AppSettingsManager
     /// </summary>
     public bool ShouldPromptRatingOnExit()
     {
-        var settings = Settings;
-        return settings.EnableRatingPrompt && !HasUserRated();
+        return Settings.EnableRatingPrompt && !HasUserRated();
     }
 
     public string RatingUrl => Settings.RatingUrl;

@@ -474,10 +474,9 @@ namespace Ultimate_SEO_Checker.Services
                     string query = queryParams.Count > 0 ? "?" + string.Join("&", queryParams) : string.Empty;
 
                     string endpoint = $"/api/app-routes/audit-history/{targetDbId}{query}";
-                    string token2 = user.ApiToken ?? string.Empty;
-                    var payload = new { token = token2, email = user.Email, firebase_uid = user.GoogleId, user_id = user.BackendUserId };
+                    var payload = new { token = token, email = user.Email, firebase_uid = user.GoogleId, user_id = user.BackendUserId };
 
-                    await ApiHelper.DeleteJsonAsync(endpoint, payload, token2, 10);
+                    await ApiHelper.DeleteJsonAsync(endpoint, payload, token, 10);
                 }
                 catch (Exception ex)
                 {
