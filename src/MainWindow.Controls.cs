@@ -76,8 +76,8 @@ namespace Ultimate_SEO_Checker
         internal Button DropdownSignInBtn = new Button();
         internal Border DropdownDisclaimerCard = new Border();
         /// <summary>
-        /// These links have PrivacyPolicy_Click and TermsOfService_Click attached to both press and
-        /// release. The handlers therefore run for each of those events.
+        /// These links have PrivacyPolicy_Click and TermsOfService_Click attached to the release of
+        /// the left button.
         /// </summary>
         private TextBlock DropdownPrivacyLink = new TextBlock();
         private TextBlock DropdownTermsLink = new TextBlock();
@@ -571,8 +571,8 @@ namespace Ultimate_SEO_Checker
         internal TextBlock FooterAppNameText = new TextBlock();
         internal TextBlock FooterAppVersionText = new TextBlock();
         /// <summary>
-        /// Both the link text and its border have the same handler attached to press and release.
-        /// The handler can therefore run several times for one click.
+        /// Both the link text and its border have the same handler attached to the release. The
+        /// link's handler marks the event handled, so one click opens the page once.
         /// </summary>
         internal TextBlock parentCoLink = new TextBlock();
         internal Border parentCoBorder = new Border();
