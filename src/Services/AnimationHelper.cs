@@ -986,8 +986,8 @@ namespace Ultimate_SEO_Checker.Services
 
         /// <summary>
         /// Counts a dial up to targetPct (0–100) over durationSeconds with a cubic ease-out,
-        /// redrawing the arc and the number each frame. A zero or negative target returns early and
-        /// leaves the arc as it was.
+        /// redrawing the arc and the number each frame. A zero or negative target returns early with
+        /// the arc cleared, so the dial keeps no earlier score's fill.
         /// </summary>
         public static void AnimateDialArc(
             System.Windows.Shapes.Path arcPath,
@@ -1000,7 +1000,8 @@ namespace Ultimate_SEO_Checker.Services
             double durationSeconds = 0.95,
             double delaySeconds = 0.0)
         {
-            if (arcPath == null || targetPct <= 0) return;
+            if (arcPath == null) return;
+            if (targetPct <= 0) { arcPath.Data = null; return; }
 
             arcPath.Stroke = new SolidColorBrush((Color)ColorConverter.ConvertFromString(colorHex));
             if (arcPath.Effect is DropShadowEffect ds)
