@@ -72,7 +72,7 @@ namespace Ultimate_SEO_Checker
             SectionEeatDialScoreText.Text = report.EeatOverallScore.ToString();
             string dialHex = compositeHex;
             // The dial reuses the composite colour, so dial and composite badge always match.
-            SectionEeatDialPillText.Text = (report.EeatGrade.Label + " E-E-A-T");
+            SectionEeatDialPillText.Text = report.EeatGrade.Label + " E-E-A-T";
             SectionEeatDialPillText.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(dialHex));
             SectionEeatDialPillBorder.BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(dialHex));
             SectionEeatDialPillBorder.Background = GetScoreLightBgBrush(report.EeatOverallScore, isDarkMode);

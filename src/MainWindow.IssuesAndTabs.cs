@@ -245,7 +245,7 @@ namespace Ultimate_SEO_Checker
             // last showed.
             if (_currentReport == null) return;
 
-            IEnumerable<SeoTestResult> filtered = _currentReport.Tests.AsEnumerable();
+            IEnumerable<SeoTestResult> filtered = _currentReport.Tests;
 
             // 1. Filter by Severity
             if (_activeFilter != "all")

@@ -402,7 +402,7 @@ namespace Ultimate_SEO_Checker
                     // only then is it collapsed. The hover callback and the next click both test
                     // Visibility, so a second click during the fade still takes this closing
                     // branch.
-                    AnimationHelper.AnimateDouble(bodyBorder, UIElement.OpacityProperty, 0.0, 0.18, 0.0, null, delegate
+                    AnimationHelper.AnimateDouble(bodyBorder, UIElement.OpacityProperty, 0.0, 0.18, 0.0, null, (_, _) =>
                     {
                         bodyBorder.Visibility = Visibility.Collapsed;
                     });

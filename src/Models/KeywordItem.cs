@@ -20,23 +20,23 @@ namespace Ultimate_SEO_Checker.Models
         public bool InBody { get; set; } = true;
         public bool InUrl { get; set; }
 
-        public string TitleSymbol => !this.InTitle ? "✗" : "✓";
-        public string TitleColor => !this.InTitle ? "#dc2626" : "#16a34a";
+        public string TitleSymbol => InTitle ? "✓" : "✗";
+        public string TitleColor => InTitle ? "#16a34a" : "#dc2626";
 
-        public string DescSymbol => !this.InDescription ? "✗" : "✓";
-        public string DescColor => !this.InDescription ? "#dc2626" : "#16a34a";
+        public string DescSymbol => InDescription ? "✓" : "✗";
+        public string DescColor => InDescription ? "#16a34a" : "#dc2626";
 
-        public string H1Symbol => !this.InH1 ? "✗" : "✓";
-        public string H1Color => !this.InH1 ? "#dc2626" : "#16a34a";
+        public string H1Symbol => InH1 ? "✓" : "✗";
+        public string H1Color => InH1 ? "#16a34a" : "#dc2626";
 
-        public string HeadingsSymbol => !this.InHeadings ? "✗" : "✓";
-        public string HeadingsColor => !this.InHeadings ? "#dc2626" : "#16a34a";
+        public string HeadingsSymbol => InHeadings ? "✓" : "✗";
+        public string HeadingsColor => InHeadings ? "#16a34a" : "#dc2626";
 
-        public string BodySymbol => !this.InBody ? "✗" : "✓";
-        public string BodyColor => !this.InBody ? "#dc2626" : "#16a34a";
+        public string BodySymbol => InBody ? "✓" : "✗";
+        public string BodyColor => InBody ? "#16a34a" : "#dc2626";
 
-        public string UrlSymbol => !this.InUrl ? "✗" : "✓";
-        public string UrlColor => !this.InUrl ? "#dc2626" : "#16a34a";
+        public string UrlSymbol => InUrl ? "✓" : "✗";
+        public string UrlColor => InUrl ? "#16a34a" : "#dc2626";
     }
 
     /// <summary>

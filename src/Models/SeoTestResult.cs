@@ -25,7 +25,7 @@ namespace Ultimate_SEO_Checker.Models
         /// <summary>
         /// Any status not listed, including "info" and unknown values, shows as INFO.
         /// </summary>
-        public string StatusBadgeText => this.Status switch
+        public string StatusBadgeText => Status switch
         {
             "passed" => "PASSED",
             "warning" => "WARNING",
@@ -38,7 +38,7 @@ namespace Ultimate_SEO_Checker.Models
         /// <summary>
         /// "not-applicable", "info" and unknown statuses all share the slate color.
         /// </summary>
-        public string StatusColor => this.Status switch
+        public string StatusColor => Status switch
         {
             "passed" => "#16a34a",
             "warning" => "#d97706",
@@ -47,7 +47,7 @@ namespace Ultimate_SEO_Checker.Models
             _ => "#64748b"
         };
 
-        public string StatusBg => this.Status switch
+        public string StatusBg => Status switch
         {
             "passed" => "#ecfdf5",
             "warning" => "#fffbeb",
@@ -56,7 +56,7 @@ namespace Ultimate_SEO_Checker.Models
             _ => "#f1f5f9"
         };
 
-        public string StatusBorder => this.Status switch
+        public string StatusBorder => Status switch
         {
             "passed" => "#bbf7d0",
             "warning" => "#fde68a",
@@ -68,21 +68,21 @@ namespace Ultimate_SEO_Checker.Models
         /// <summary>
         /// Any severity other than "high" or "medium" displays as low impact.
         /// </summary>
-        public string SeverityBadgeText => this.Severity switch
+        public string SeverityBadgeText => Severity switch
         {
             "high" => "HIGH IMPACT",
             "medium" => "MEDIUM IMPACT",
             _ => "LOW IMPACT"
         };
 
-        public string SeverityColor => this.Severity switch
+        public string SeverityColor => Severity switch
         {
             "high" => "#dc2626",
             "medium" => "#d97706",
             _ => "#2563eb"
         };
 
-        public string SeverityBg => this.Severity switch
+        public string SeverityBg => Severity switch
         {
             "high" => "#fef2f2",
             "medium" => "#fffbeb",
@@ -117,8 +117,8 @@ namespace Ultimate_SEO_Checker.Models
         /// Bands are 80 and up green, 60 to 79 blue, 40 to 59 amber, below 40 red. For example, 60
         /// gives blue and 59 gives amber.
         /// </summary>
-        public string ScoreColor => this.Score >= 60 ? (this.Score >= 80 ? "#16a34a" : "#2563eb") : (this.Score >= 40 ? "#d97706" : "#dc2626");
-        public string ScoreBg => this.Score >= 60 ? (this.Score >= 80 ? "#ecfdf5" : "#eff6ff") : (this.Score >= 40 ? "#fffbeb" : "#fef2f2");
-        public string ScoreBorder => this.Score >= 60 ? (this.Score >= 80 ? "#bbf7d0" : "#bfdbfe") : (this.Score >= 40 ? "#fde68a" : "#fca5a5");
+        public string ScoreColor => Score >= 60 ? (Score >= 80 ? "#16a34a" : "#2563eb") : (Score >= 40 ? "#d97706" : "#dc2626");
+        public string ScoreBg => Score >= 60 ? (Score >= 80 ? "#ecfdf5" : "#eff6ff") : (Score >= 40 ? "#fffbeb" : "#fef2f2");
+        public string ScoreBorder => Score >= 60 ? (Score >= 80 ? "#bbf7d0" : "#bfdbfe") : (Score >= 40 ? "#fde68a" : "#fca5a5");
     }
 }

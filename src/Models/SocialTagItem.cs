@@ -18,10 +18,10 @@ namespace Ultimate_SEO_Checker.Models
             set => _isPresent = value; 
         }
 
-        public string StatusColor => !IsPresent ? "#dc2626" : "#16a34a";
-        public string StatusBg => !IsPresent ? "#fef2f2" : "#ecfdf5";
-        public string StatusBorder => !IsPresent ? "#fca5a5" : "#bbf7d0";
-        public string StatusText => !IsPresent ? "Missing ✕" : "Declared ✓";
+        public string StatusColor => IsPresent ? "#16a34a" : "#dc2626";
+        public string StatusBg => IsPresent ? "#ecfdf5" : "#fef2f2";
+        public string StatusBorder => IsPresent ? "#bbf7d0" : "#fca5a5";
+        public string StatusText => IsPresent ? "Declared ✓" : "Missing ✕";
     }
 
     /// <summary>

@@ -1398,7 +1398,7 @@ namespace Ultimate_SEO_Checker.Services
                 bool isDark = ThemeManager.Instance.IsDarkTheme;
                 var hoverBorder = (Color)ColorConverter.ConvertFromString(isDark ? "#38bdf8" : "#0284c7");
                 // Fixed hover fills per theme, given as RGB rather than hex.
-                var hoverBg = isDark ? System.Windows.Media.Color.FromArgb(255, 17, 36, 68) : System.Windows.Media.Color.FromArgb(255, 241, 245, 249);
+                var hoverBg = isDark ? Color.FromArgb(255, 17, 36, 68) : Color.FromArgb(255, 241, 245, 249);
 
                 state.Translate.BeginAnimation(TranslateTransform.YProperty, new DoubleAnimation
                 {

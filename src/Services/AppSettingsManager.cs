@@ -130,7 +130,7 @@ public class AppSettingsManager
             var json = rawJson ?? JsonSerializer.Serialize(settings);
             RegistryManager.Set("AppSettingsJson", json);
 
-            RegistryManager.Set("EnableRatingPrompt", settings.EnableRatingPrompt == true ? 1 : 0);
+            RegistryManager.Set("EnableRatingPrompt", settings.EnableRatingPrompt ? 1 : 0);
             // Blank strings are not written, so an older non-blank value stays under its own key
             // and is picked up again if the JSON blob is lost.
             if (!string.IsNullOrWhiteSpace(settings.RatingUrl))

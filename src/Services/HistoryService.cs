@@ -70,7 +70,7 @@ namespace Ultimate_SEO_Checker.Services
             }
 
             // The local cache file is keyed by email first, then Google id, then backend user id
-            string userKey = string.Empty;
+            string userKey;
             if (!string.IsNullOrWhiteSpace(user.Email))
             {
                 userKey = user.Email.ToLowerInvariant().Replace("@", "_").Replace(".", "_");
@@ -344,7 +344,6 @@ namespace Ultimate_SEO_Checker.Services
                 string token = user.ApiToken ?? string.Empty;
                 string email = user.Email ?? string.Empty;
                 string firebaseUid = user.GoogleId ?? string.Empty;
-                int? backendUid = user.BackendUserId;
 
                 // A null BackendUserId is sent as a JSON null. The score is sent as a string.
                 var payload = new
@@ -352,7 +351,7 @@ namespace Ultimate_SEO_Checker.Services
                     token = token,
                     email = email,
                     firebase_uid = firebaseUid,
-                    user_id = backendUid,
+                    user_id = user.BackendUserId,
                     audited_url = url,
                     visited_time = DateTime.UtcNow.ToString("o"),
                     overall_score = score.ToString(),

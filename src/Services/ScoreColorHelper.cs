@@ -157,7 +157,7 @@ namespace Ultimate_SEO_Checker.Services
             => GetScoreLightColor((double)score);
 
         public static Color GetScoreLightColor(string scoreText)
-            => (Color)ColorConverter.ConvertFromString(GetScoreLightColorHex(scoreText)!)!;
+            => (Color)ColorConverter.ConvertFromString(GetScoreLightColorHex(scoreText))!;
 
         /// <summary>
         /// The gradient runs diagonally from the band's main colour at the top-left to a darker

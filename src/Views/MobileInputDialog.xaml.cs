@@ -422,7 +422,7 @@ namespace Ultimate_SEO_Checker.Views
             }
             else if (digits.Length > expectedLen)
             {
-                SetErrorState($"Invalid phone number | too long");
+                SetErrorState("Invalid phone number | too long");
             }
             else
             {
@@ -555,7 +555,7 @@ namespace Ultimate_SEO_Checker.Views
                 }
                 if (digits.Length > expectedLen)
                 {
-                    SetErrorState($"Invalid phone number | too long");
+                    SetErrorState("Invalid phone number | too long");
                     MobileInput.Focus();
                     return;
                 }
