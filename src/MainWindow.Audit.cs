@@ -127,7 +127,7 @@ namespace Ultimate_SEO_Checker
                 // fills from the top when step names differ from the placeholders.
                 for (int i = 0; i < ScanningStepsPanel.Children.Count; i++)
                 {
-                    if (ScanningStepsPanel.Children[i] is Border b2 && b2.Tag as string == "PLACEHOLDER")
+                    if (ScanningStepsPanel.Children[i] is Border b && b.Tag as string == "PLACEHOLDER")
                     {
                         matchIndex = i;
                         break;

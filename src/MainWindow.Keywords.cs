@@ -114,7 +114,7 @@ namespace Ultimate_SEO_Checker
             var cloudWords = report.KeywordCloud.Take(45).ToList();
             // The theme is read once for the whole cloud, so every chip from this call shares the
             // same palette even if the theme changes while it is being built.
-            bool _cloudDark = ThemeManager.Instance.IsDarkTheme;
+            bool cloudDark = ThemeManager.Instance.IsDarkTheme;
             foreach (var item in cloudWords)
             {
                 // Font size rises in steps with the count: below 7 gives 11.5, 7 or more gives
@@ -127,8 +127,8 @@ namespace Ultimate_SEO_Checker
 
                 var chipBorder = new Border
                 {
-                    Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(_cloudDark ? "#0b1e3b" : "#f8fafc")),
-                    BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(_cloudDark ? "#163761" : "#e2e8f0")),
+                    Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(cloudDark ? "#0b1e3b" : "#f8fafc")),
+                    BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(cloudDark ? "#163761" : "#e2e8f0")),
                     BorderThickness = new Thickness(1),
                     CornerRadius = new CornerRadius(14),
                     Padding = new Thickness(10, 5, 10, 5),
@@ -140,7 +140,7 @@ namespace Ultimate_SEO_Checker
                 innerPanel.Children.Add(new TextBlock
                 {
                     Text = item.Word,
-                    Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(_cloudDark ? "#ffffff" : "#1c2f5a")),
+                    Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(cloudDark ? "#ffffff" : "#1c2f5a")),
                     FontSize = baseSize,
                     FontWeight = baseWeight,
                     VerticalAlignment = VerticalAlignment.Center,
@@ -149,14 +149,14 @@ namespace Ultimate_SEO_Checker
 
                 var badgeNumber = new Border
                 {
-                    Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(_cloudDark ? "#064e3b" : "#ccfbf1")),
+                    Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString(cloudDark ? "#064e3b" : "#ccfbf1")),
                     CornerRadius = new CornerRadius(8),
                     Padding = new Thickness(5, 1, 5, 1),
                     VerticalAlignment = VerticalAlignment.Center,
                     Child = new TextBlock
                     {
                         Text = item.Count.ToString(),
-                        Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(_cloudDark ? "#34d399" : "#0d9488")),
+                        Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(cloudDark ? "#34d399" : "#0d9488")),
                         FontSize = 10,
                         FontWeight = FontWeights.Bold
                     }
@@ -173,7 +173,7 @@ namespace Ultimate_SEO_Checker
             // or placeholder row is added here.
             if (report.KeywordMatrix != null && report.KeywordMatrix.Count > 0)
             {
-                bool _matDark = ThemeManager.Instance.IsDarkTheme;
+                bool matrixDark = ThemeManager.Instance.IsDarkTheme;
                 foreach (var item in report.KeywordMatrix)
                 {
                     var row = new Grid { Margin = new Thickness(0, 4, 0, 4) };
@@ -192,7 +192,7 @@ namespace Ultimate_SEO_Checker
                         Text = item.Word,
                         FontSize = 12.5,
                         FontWeight = FontWeights.SemiBold,
-                        Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(_matDark ? "#ffffff" : "#1c2f5a")),
+                        Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(matrixDark ? "#ffffff" : "#1c2f5a")),
                         VerticalAlignment = VerticalAlignment.Center,
                         Margin = new Thickness(2, 6, 0, 6)
                     };
@@ -227,7 +227,7 @@ namespace Ultimate_SEO_Checker
 
                     var rowBorder = new Border
                     {
-                        BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(_matDark ? "#163966" : "#e2e8f0")),
+                        BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(matrixDark ? "#163966" : "#e2e8f0")),
                         BorderThickness = new Thickness(0, 0, 0, 1),
                         Padding = new Thickness(4, 2, 4, 2),
                         Child = row
@@ -237,10 +237,10 @@ namespace Ultimate_SEO_Checker
                     // AttachTableRowHover.
                     Services.AnimationHelper.AttachTableRowHover(
                         rowBorder,
-                        _matDark ? "#071a35" : "#ffffff",
-                        _matDark ? "#0c2447" : "#f1f5f9",
-                        _matDark ? "#163966" : "#e2e8f0",
-                        _matDark ? "#38bdf8" : "#0284c7",
+                        matrixDark ? "#071a35" : "#ffffff",
+                        matrixDark ? "#0c2447" : "#f1f5f9",
+                        matrixDark ? "#163966" : "#e2e8f0",
+                        matrixDark ? "#38bdf8" : "#0284c7",
                         -1,
                         1);
                     KeywordMatrixRowsPanel.Children.Add(rowBorder);
@@ -250,7 +250,7 @@ namespace Ultimate_SEO_Checker
             // Only null is checked here. An empty list simply adds nothing.
             if (report.RelatedKeywords != null)
             {
-                bool _relDark = ThemeManager.Instance.IsDarkTheme;
+                bool relatedDark = ThemeManager.Instance.IsDarkTheme;
                 // Each related keyword becomes a single plain text block with no count or hover
                 // effect.
                 foreach (var item in report.RelatedKeywords)
@@ -260,7 +260,7 @@ namespace Ultimate_SEO_Checker
                         Text = item,
                         FontSize = 12,
                         FontWeight = FontWeights.Bold,
-                        Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(_relDark ? "#ffffff" : "#1c2f5a")),
+                        Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString(relatedDark ? "#ffffff" : "#1c2f5a")),
                         Margin = new Thickness(0, 0, 20, 8),
                         VerticalAlignment = VerticalAlignment.Center
                     };

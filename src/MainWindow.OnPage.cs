@@ -74,7 +74,7 @@ namespace Ultimate_SEO_Checker
         private void RenderImageAuditTable(SeoReport report)
         {
             bool dark = ThemeManager.Instance.IsDarkTheme;
-            Brush Hex(string darkHex, string lightHex) => new SolidColorBrush((Color)ColorConverter.ConvertFromString(dark ? darkHex : lightHex));
+            Brush ThemeBrush(string darkHex, string lightHex) => new SolidColorBrush((Color)ColorConverter.ConvertFromString(dark ? darkHex : lightHex));
 
             int missing = report.MissingAltImages;
             ImageStatTotalNum.Text = report.TotalImages.ToString();
@@ -87,15 +87,15 @@ namespace Ultimate_SEO_Checker
 
             // Badge and missing tile turn green when every image has alt text and red otherwise;
             // the responsive and modern tiles keep their theme colours.
-            ImageAuditStatusBadge.Background = ImageStatMissingBorder.Background = missing == 0 ? Hex("#062e26", "#ecfdf5") : Hex("#331018", "#fef2f2");
-            ImageAuditStatusBadge.BorderBrush = ImageStatMissingBorder.BorderBrush = missing == 0 ? Hex("#0d5f4e", "#bbf7d0") : Hex("#7f1d1d", "#fca5a5");
-            ImageAuditStatusText.Foreground = ImageStatMissingText.Foreground = missing == 0 ? Hex("#34d399", "#16a34a") : Hex("#f87171", "#dc2626");
-            ImageStatResponsiveBorder.Background = Hex("#082c2e", "#f0fdfa");
-            ImageStatResponsiveBorder.BorderBrush = Hex("#0f595c", "#99f6e4");
-            ImageStatResponsiveRatio.Foreground = ImageStatResponsiveLabel.Foreground = Hex("#2dd4bf", "#0d9488");
-            ImageStatModernBorder.Background = Hex("#0a2246", "#e8eef6");
-            ImageStatModernBorder.BorderBrush = Hex("#163a69", "#c2d4ea");
-            ImageStatModernRatio.Foreground = ImageStatModernLabel.Foreground = Hex("#38bdf8", "#0b2243");
+            ImageAuditStatusBadge.Background = ImageStatMissingBorder.Background = missing == 0 ? ThemeBrush("#062e26", "#ecfdf5") : ThemeBrush("#331018", "#fef2f2");
+            ImageAuditStatusBadge.BorderBrush = ImageStatMissingBorder.BorderBrush = missing == 0 ? ThemeBrush("#0d5f4e", "#bbf7d0") : ThemeBrush("#7f1d1d", "#fca5a5");
+            ImageAuditStatusText.Foreground = ImageStatMissingText.Foreground = missing == 0 ? ThemeBrush("#34d399", "#16a34a") : ThemeBrush("#f87171", "#dc2626");
+            ImageStatResponsiveBorder.Background = ThemeBrush("#082c2e", "#f0fdfa");
+            ImageStatResponsiveBorder.BorderBrush = ThemeBrush("#0f595c", "#99f6e4");
+            ImageStatResponsiveRatio.Foreground = ImageStatResponsiveLabel.Foreground = ThemeBrush("#2dd4bf", "#0d9488");
+            ImageStatModernBorder.Background = ThemeBrush("#0a2246", "#e8eef6");
+            ImageStatModernBorder.BorderBrush = ThemeBrush("#163a69", "#c2d4ea");
+            ImageStatModernRatio.Foreground = ImageStatModernLabel.Foreground = ThemeBrush("#38bdf8", "#0b2243");
 
             ImageAuditRowsPanel.Children.Clear();
             foreach (var img in report.ImageItems)

@@ -3,18 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using System.Windows;
-using WinMouseButtonEventArgs = System.Windows.Input.MouseButtonEventArgs;
-using WinInputCursors = System.Windows.Input.Cursors;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using WinPath = System.Windows.Shapes.Path;
-using WinEllipse = System.Windows.Shapes.Ellipse;
-using WinLine = System.Windows.Shapes.Line;
-using WinPoint = System.Windows.Point;
-using WinCanvas = System.Windows.Controls.Canvas;
-using WinRoutedEventArgs = System.Windows.RoutedEventArgs;
-using WinButton = System.Windows.Controls.Button;
 using Ultimate_SEO_Checker.Models;
 using Ultimate_SEO_Checker.Services;
 
@@ -29,7 +21,7 @@ namespace Ultimate_SEO_Checker
             RadarCanvas.Children.Clear();
             // The centre (110,110) and radius 66 are fixed pixel values. Labels extend up to about
             // 44 px beyond the radius, so together these assume a canvas of roughly 220×220.
-            WinPoint center = new WinPoint(110, 110);
+            Point center = new Point(110, 110);
             double maxRadius = 66.0;
 
             // Each tuple holds a report key, an axis label, and the label's X/Y offset from its
@@ -67,7 +59,7 @@ namespace Ultimate_SEO_Checker
                     double angle = (2 * Math.PI / count) * i - Math.PI / 2;
                     double x = center.X + maxRadius * level * Math.Cos(angle);
                     double y = center.Y + maxRadius * level * Math.Sin(angle);
-                    polygon.Points.Add(new WinPoint(x, y));
+                    polygon.Points.Add(new Point(x, y));
                 }
                 RadarCanvas.Children.Add(polygon);
             }
@@ -79,7 +71,7 @@ namespace Ultimate_SEO_Checker
                 double x = center.X + maxRadius * Math.Cos(angle);
                 double y = center.Y + maxRadius * Math.Sin(angle);
 
-                var axisLine = new WinLine
+                var axisLine = new Line
                 {
                     X1 = center.X, Y1 = center.Y,
                     X2 = x, Y2 = y,
@@ -113,7 +105,7 @@ namespace Ultimate_SEO_Checker
                 Fill = new SolidColorBrush(Color.FromArgb(40, 0, 229, 255))
             };
 
-            var markerEllipses = new List<WinEllipse>();
+            var markerEllipses = new List<Ellipse>();
 
             for (int i = 0; i < count; i++)
             {
@@ -133,17 +125,17 @@ namespace Ultimate_SEO_Checker
                 double px = center.X + maxRadius * radiusRatio * Math.Cos(angle);
                 double py = center.Y + maxRadius * radiusRatio * Math.Sin(angle);
 
-                dataPolygon.Points.Add(new WinPoint(px, py));
+                dataPolygon.Points.Add(new Point(px, py));
 
                 // Add marker ellipse dots for each measurement
-                var marker = new WinEllipse
+                var marker = new Ellipse
                 {
                     Width = 6,
                     Height = 6,
                     Fill = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#00e5ff")),
                     Stroke = new SolidColorBrush((Color)ColorConverter.ConvertFromString(isDark ? "#071a35" : "#ffffff")),
                     StrokeThickness = 1.0,
-                    Cursor = WinInputCursors.Hand
+                    Cursor = Cursors.Hand
                 };
 
                 // The marker is 6×6, so subtracting 3 centres it on the data point.
@@ -191,7 +183,7 @@ namespace Ultimate_SEO_Checker
                 VerticalAlignment = VerticalAlignment.Center
             };
 
-            var path = new WinPath
+            var path = new Path
             {
                 HorizontalAlignment = HorizontalAlignment.Center,
                 VerticalAlignment = VerticalAlignment.Center,
@@ -323,13 +315,13 @@ namespace Ultimate_SEO_Checker
             };
         }
 
-        private void HowScoreCalculated_MouseDown(object sender, WinMouseButtonEventArgs e)
+        private void HowScoreCalculated_MouseDown(object sender, MouseButtonEventArgs e)
         {
             // Bring the methodology card into view
             ScoringMethodologyCard.BringIntoView();
         }
 
-        private void OveEeatSco_MouseLeftButtonUp(object sender, WinMouseButtonEventArgs e)
+        private void OveEeatSco_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             // Each navigation handler sets _activeTabId, shows the section and marks the nav tab
             // together. Setting only one of these would leave the tracked tab, the visible section
@@ -344,7 +336,7 @@ namespace Ultimate_SEO_Checker
         /// would combine the new status filter with an old query and could hide the matching
         /// issues.
         /// </summary>
-        private void NavigateToIssuesWithFilter(string filterTag, object sender, WinRoutedEventArgs routedEvent = null)
+        private void NavigateToIssuesWithFilter(string filterTag, object sender, RoutedEventArgs routedEvent = null)
         {
             // Clear search box
             if (TestSearchBox != null && !string.IsNullOrEmpty(TestSearchBox.Text))
@@ -365,22 +357,22 @@ namespace Ultimate_SEO_Checker
             SetActiveNavTab(NavTabIssues);
         }
 
-        private void OveTestSco_MouseLeftButtonUp(object sender, WinMouseButtonEventArgs e)
+        private void OveTestSco_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             NavigateToIssuesWithFilter("all", sender, e);
         }
 
-        private void OvePassSco_MouseLeftButtonUp(object sender, WinMouseButtonEventArgs e)
+        private void OvePassSco_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             NavigateToIssuesWithFilter("passed", sender, e);
         }
 
-        private void OveWarSco_MouseLeftButtonUp(object sender, WinMouseButtonEventArgs e)
+        private void OveWarSco_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             NavigateToIssuesWithFilter("warning", sender, e);
         }
 
-        private void OveFailSco_MouseLeftButtonUp(object sender, WinMouseButtonEventArgs e)
+        private void OveFailSco_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             NavigateToIssuesWithFilter("failed", sender, e);
         }

@@ -63,8 +63,8 @@ namespace SeoChecker.Tests
         private static async Task<string> SignInAsync(string? email = null)
         {
             email ??= $"user{Guid.NewGuid():N}@mail.example";
-            var google = new UserProfile { GoogleId = "win_" + Guid.NewGuid().ToString("N"), Email = email, IsSignedIn = true };
-            Assert.True(await Auth.SignInToBackendAsync(google));
+            var googleProfile = new UserProfile { GoogleId = "win_" + Guid.NewGuid().ToString("N"), Email = email, IsSignedIn = true };
+            Assert.True(await Auth.SignInToBackendAsync(googleProfile));
             return email;
         }
 

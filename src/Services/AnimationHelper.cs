@@ -191,10 +191,10 @@ namespace Ultimate_SEO_Checker.Services
                 {
                     // A shared border that equals the dark default is swapped for the light
                     // default, so cards set up with dark values still look right in light mode.
-                    string b = state.NormalBorderHex;
-                    if (b.Equals("#163761", StringComparison.OrdinalIgnoreCase))
-                        b = "#e2e8f0";
-                    normalBorder = (Color)ColorConverter.ConvertFromString(b);
+                    string borderHex = state.NormalBorderHex;
+                    if (borderHex.Equals("#163761", StringComparison.OrdinalIgnoreCase))
+                        borderHex = "#e2e8f0";
+                    normalBorder = (Color)ColorConverter.ConvertFromString(borderHex);
                 }
                 else
                     normalBorder = (Color)ColorConverter.ConvertFromString("#e2e8f0");

@@ -62,11 +62,11 @@ public class AppSettingsManager
                 defaultSettings.EnableRatingPrompt = RegistryManager.GetInt("EnableRatingPrompt", 1) == 1;
             }
 
-            var rUrl = RegistryManager.GetString("RatingUrl", null);
-            if (!string.IsNullOrWhiteSpace(rUrl)) defaultSettings.RatingUrl = rUrl;
+            var ratingUrl = RegistryManager.GetString("RatingUrl", null);
+            if (!string.IsNullOrWhiteSpace(ratingUrl)) defaultSettings.RatingUrl = ratingUrl;
 
-            var sUrl = RegistryManager.GetString("SiteUrl", null);
-            if (!string.IsNullOrWhiteSpace(sUrl)) defaultSettings.SiteUrl = sUrl;
+            var siteUrl = RegistryManager.GetString("SiteUrl", null);
+            if (!string.IsNullOrWhiteSpace(siteUrl)) defaultSettings.SiteUrl = siteUrl;
 
             var appName = RegistryManager.GetString("AppName", null);
             if (!string.IsNullOrWhiteSpace(appName)) defaultSettings.AppName = appName;
