@@ -184,9 +184,9 @@ namespace Ultimate_SEO_Checker.Services
                             string url = item.TryGetProperty("audited_url", out var urlEl) ? (urlEl.GetString() ?? "") : "";
                             string visitedTimeStr = item.TryGetProperty("visited_time", out var timeEl) ? (timeEl.GetString() ?? "") : "";
                             // "created_at" is read only when "visited_time" is missing or empty.
-                            if (string.IsNullOrEmpty(visitedTimeStr) && item.TryGetProperty("created_at", out var cAt))
+                            if (string.IsNullOrEmpty(visitedTimeStr) && item.TryGetProperty("created_at", out var createdAtEl))
                             {
-                                visitedTimeStr = cAt.GetString() ?? "";
+                                visitedTimeStr = createdAtEl.GetString() ?? "";
                             }
 
                             // An unparseable or missing time shows as the moment of fetching
@@ -422,7 +422,7 @@ namespace Ultimate_SEO_Checker.Services
                     // added, without report data.
                     try { report = JsonSerializer.Deserialize<SeoReport>(reportJson); } catch { }
                 }
-                _ = await AddEntryAsync(url, score, gradeLabel, passed, warning, failed, report);
+                await AddEntryAsync(url, score, gradeLabel, passed, warning, failed, report);
             })();
         }
 
@@ -494,10 +494,7 @@ namespace Ultimate_SEO_Checker.Services
         /// </summary>
         public void DeleteEntry(string id)
         {
-            _ = new Func<System.Threading.Tasks.Task>(async () =>
-            {
-                await DeleteEntryAsync(id);
-            })();
+            _ = DeleteEntryAsync(id);
         }
 
         /// <summary>
@@ -556,10 +553,7 @@ namespace Ultimate_SEO_Checker.Services
         /// </summary>
         public void Clear()
         {
-            _ = new Func<System.Threading.Tasks.Task>(async () =>
-            {
-                await ClearAllAsync();
-            })();
+            _ = ClearAllAsync();
         }
 
         /// <summary>
