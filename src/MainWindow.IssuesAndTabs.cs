@@ -247,7 +247,7 @@ namespace Ultimate_SEO_Checker
 
             IEnumerable<SeoTestResult> filtered = _currentReport.Tests;
 
-            // 1. Filter by Severity
+            // 1. Filter by Status
             if (_activeFilter != "all")
             {
                 // A test is kept only when its Status equals the active filter word, ignoring
@@ -323,7 +323,7 @@ namespace Ultimate_SEO_Checker
             if (sender is Button btn && btn.Tag is string tag)
             {
                 // The button's Tag is compared case-insensitively against each test's Status,
-                // except the value "all", which must match exactly to skip severity filtering.
+                // except the value "all", which must match exactly to skip status filtering.
                 _activeFilter = tag;
 
                 // Style active state

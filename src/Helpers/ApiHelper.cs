@@ -282,8 +282,8 @@ namespace Ultimate_SEO_Checker.Helpers
         /// </summary>
         public static async Task<string?> PostFormAsync(string url, IEnumerable<KeyValuePair<string, string>> formData, int timeoutSeconds = 10, CancellationToken cancellationToken = default)
         {
-            // Passed through BuildUrl like every other endpoint. Whether an absolute URL survives
-            // that depends on ApiRoutes.
+            // Passed through BuildUrl like every other endpoint; an absolute http(s) URL comes back
+            // unchanged.
             var absoluteUrl = ApiRoutes.BuildUrl(url);
             // No bearer header is applied here, unlike the JSON methods.
             using var request = new HttpRequestMessage(HttpMethod.Post, absoluteUrl)

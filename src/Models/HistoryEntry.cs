@@ -21,8 +21,7 @@ namespace Ultimate_SEO_Checker.Models
         
         public string ScoreColor => ScoreColorHelper.GetScoreColorHex(OverallScore);
         /// <summary>
-        /// The false argument is passed to the helper as is. Its meaning depends on
-        /// ScoreColorHelper.
+        /// Always the light-theme tint (isDark is false), whatever theme is current.
         /// </summary>
         public string ScoreBg => ScoreColorHelper.GetScoreLightBgHex(OverallScore, false);
         public string ScoreBorder => ScoreColorHelper.GetScoreColorHex(OverallScore);

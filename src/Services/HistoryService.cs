@@ -164,8 +164,8 @@ namespace Ultimate_SEO_Checker.Services
 
             try
             {
-                // The token goes both in the query and to the helper, together with a 10 passed to
-                // the helper.
+                // The token goes both in the query and to the helper as the bearer token; the
+                // request times out after 10 seconds.
                 using var doc = await ApiHelper.GetJsonAsync(endpoint, token, 10);
                 if (doc != null)
                 {
