@@ -14,7 +14,7 @@ using Ultimate_SEO_Checker.Services;
 namespace Ultimate_SEO_Checker
 {
     /// <summary>
-    /// Header & Landing Handlers, Custom Window Toggles, Profile Dropdown and Google Auth, Loading Overlay Animations.
+    /// Header & Landing Handlers, Report Actions, Landing Page Auth & Dropdown Handlers, Custom Window Dragging, Theme Toggle Handlers.
     /// </summary>
     public partial class MainWindow
     {
@@ -53,7 +53,7 @@ namespace Ultimate_SEO_Checker
         }
         #endregion
 
-        #region Custom Window Toggles
+        #region Report Actions
 
         private void Rescan_Click(object sender, RoutedEventArgs e)
         {
@@ -307,7 +307,7 @@ namespace Ultimate_SEO_Checker
 
         #endregion
 
-        #region Custom Window Dragging and Resizing
+        #region Custom Window Dragging
 
         private void Header_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
